@@ -1,0 +1,9 @@
+class tPointXY
+{
+    public double X;
+    public double Y;
+
+    public tPointXY() {
+        
+    }
+}
