@@ -1,3 +1,4 @@
+using Dijkstra;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

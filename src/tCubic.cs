@@ -1,3 +1,4 @@
+using Dijkstra;
 using System.Collections.Generic;
 
 public class tCubic

@@ -6,6 +6,7 @@ using System.IO;
 using System.Drawing;
 
 using Dijkstra;
+using ParkGame;
 
 public class tGraph
 {

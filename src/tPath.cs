@@ -4,6 +4,7 @@
  * into a prefix or suffix at a node and joined end-to-start with another route. Finally it is
  * registered on its edges and begin nodes.
  */
+using Dijkstra;
 using System.Collections.Generic;
 
 public class tPath
