@@ -566,7 +566,7 @@ public class tGraph
             {
                 pPath = new tPath();
 
-                pPath.SetByFinalEdgeAndStartNode( pEdgeNew, pNode1 );
+                if( pEdgeNew != null ) pPath.SetByFinalEdgeAndStartNode( pEdgeNew, pNode1 );
 
                 return pPath;
             }
@@ -1173,6 +1173,7 @@ public class tGraph
             pEdge.PPFree    = PPFree;
             pEdge.PP        = PP;
             pEdge.StreetE   = strArray[Column_StreetE];
+            if( Column_StreetH != CONST.EMPTY ) pEdge.StreetH = strArray[Column_StreetH];
             pEdge.ObjectID  = ObjectID;
             pEdge.bLpermit = bLpermit;
             pEdge.bRpermit = bRpermit;
@@ -1822,6 +1823,78 @@ public class tGraph
             if( edge.ObjectID == ObjectID ) return edge;
 
         return null;
+    }
+
+    public void LoadEdgesSeptemberFromCSV( string FileName )
+    {
+        int Column_LINKID       = CONST.EMPTY;
+        int Column_FNODE        = CONST.EMPTY;
+        int Column_TNODE        = CONST.EMPTY;
+        int Column_LINKTYPE     = CONST.EMPTY;
+        int Column_NVERTICES    = CONST.EMPTY;
+        int Column_Latitude     = CONST.EMPTY;
+        int Column_Longitude    = CONST.EMPTY;
+
+        string[] strArrayOfStrings;
+        string strCSVLine;
+
+        double Lat, Lon;
+
+        tEdgeSeptember pEdgeSeptember = null;
+
+        pListOfEdgesSeptember.Clear();
+
+        using( StreamReader pReader = new StreamReader( FileName ) )
+        {
+            strArrayOfStrings = pReader.ReadLine().Split( ',' );
+            for( int i=0; i<strArrayOfStrings.Count(); i++ )
+            {
+                if( strArrayOfStrings[i] == "LINKID"    ) Column_LINKID     = i;
+                if( strArrayOfStrings[i] == "FNODE"     ) Column_FNODE      = i;
+                if( strArrayOfStrings[i] == "TNODE"     ) Column_TNODE      = i;
+                if( strArrayOfStrings[i] == "LINKTYPE"  ) Column_LINKTYPE   = i;
+                if( strArrayOfStrings[i] == "NVERTICES" ) Column_NVERTICES  = i;
+                if( strArrayOfStrings[i] == "Lat"       ) Column_Latitude   = i;
+                if( strArrayOfStrings[i] == "Lon"       ) Column_Longitude  = i;
+            }
+
+            if( Column_LINKID == CONST.EMPTY || Column_FNODE == CONST.EMPTY || Column_TNODE == CONST.EMPTY || Column_LINKTYPE == CONST.EMPTY ||
+                Column_NVERTICES == CONST.EMPTY || Column_Latitude == CONST.EMPTY || Column_Longitude == CONST.EMPTY )
+                throw new Exception( "Heading should contain the fields: LINKID, FNODE, TNODE, LINKTYPE, NVERTICES, Lat, Lon." );
+
+            while( (strCSVLine = pReader.ReadLine()) != null )
+            {
+                strArrayOfStrings = strCSVLine.Split( ',' );
+
+                if( FormMain.DecimalDelimeterType == CONST.COMMA_DELIMETER )
+                    for( int i=0; i<strArrayOfStrings.Count(); i++ )
+                        strArrayOfStrings[i] = strArrayOfStrings[i].Replace( ".", "," );
+
+                if( pEdgeSeptember == null || pEdgeSeptember.LinkId != strArrayOfStrings[Column_LINKID] )
+                {
+                    pEdgeSeptember = new tEdgeSeptember();
+                    pEdgeSeptember.SetParameters( strArrayOfStrings[Column_LINKID], Convert.ToInt32( strArrayOfStrings[Column_FNODE] ), Convert.ToInt32( strArrayOfStrings[Column_TNODE] ),
+                                                  strArrayOfStrings[Column_LINKTYPE], Convert.ToInt32( strArrayOfStrings[Column_NVERTICES] ) );
+                    pListOfEdgesSeptember.Add( pEdgeSeptember );
+                }
+
+                Lat = Convert.ToDouble( strArrayOfStrings[Column_Latitude] )*Math.PI/180.0;
+                Lon = Convert.ToDouble( strArrayOfStrings[Column_Longitude] )*Math.PI/180.0;
+
+                pEdgeSeptember.AddVertex( Lat, Lon );
+            }
+        }
+    }
+
+    public void ExportEdgesSeptemberInCSV( StreamWriter pStreamWriter )
+    {
+        pStreamWriter.WriteLine( "LINKID,FNODE,TNODE,LINKTYPE,NVERTICES,VERTEX,LAT,LON,HEADING,DISTTOEND" );
+
+        for( int i=0; i<pListOfEdgesSeptember.Count; i++ )
+        {
+            pListOfEdgesSeptember[i].CalculateLenghtsAndHeadingsAndDistToEndsOfAllVertices();
+            pListOfEdgesSeptember[i].PrintToFile( pStreamWriter );
+        }
     }
 
 

@@ -19,6 +19,7 @@ public class MapViewTests
         Assert.Equal("22", pEdge.pNodeEnd.NodeID);
         Assert.Equal(40, pEdge.Cost);
         Assert.Equal("Main_St", pEdge.StreetE);
+        Assert.Equal("Rehov_Rashi", pEdge.StreetH);
         Assert.Equal(CONST.STREET_TYPE_MAIN_ROAD, pEdge.StreetType);
         Assert.False(pForm.pGraph.GetEdgeByObjectID("120").bRpermit);
 

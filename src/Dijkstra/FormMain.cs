@@ -5,6 +5,7 @@
  */
 using System;
 using System.Drawing;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
@@ -27,6 +28,9 @@ namespace Dijkstra
         public StreamWriter pStreamWriterOutJunction = null;
         public SetUpForm pSetUpForm = new SetUpForm();
         public string strLastResult = "";
+        public bool bOnlyBestPath = false;
+        public ToolStripTextBox pRadiusTextBox = new ToolStripTextBox();
+        public List<tEdge> pPathFound = new List<tEdge>();
 
         tCamera pCamera = new tCamera();
         Graphics pGraphicsCurrent = null;
@@ -34,14 +38,19 @@ namespace Dijkstra
         MenuStrip pMenuStrip = new MenuStrip();
         ToolStripStatusLabel pStatusLabel = new ToolStripStatusLabel();
         ToolStripMenuItem pMenuItemNodeID;
+        int PathCriteria = CONST.LENGTH_CRITERIA;
+        bool bShowMultiPath = false;
 
         const double MapPhi = Math.PI / 4;
         const double CarLength = 4.5;
+        const double NoLengthLimitation = 1e10;
+        const int FirstRouteNumber = 1, MaxAmountOfLots = 7, AmountOfIteration = 3;
+        const double CostTreshFactor = 1.2;
 
         // ----------------------------------------------------------------------
         public FormMain()
         {
-            ToolStripMenuItem pMenu;
+            ToolStripMenuItem pMenu, pMenuItem;
             StatusStrip pStatusStrip = new StatusStrip();
 
             Text = "Dijkstra";
@@ -65,6 +74,26 @@ namespace Dijkstra
 
             pMenu = AddMenu("View");
             pMenuItemNodeID = AddItem(pMenu, "Node IDs", (s, e) => { bDrawNodeID = !bDrawNodeID; pMenuItemNodeID.Checked = bDrawNodeID; UpdateView(); });
+
+            pMenu = AddMenu("Path");
+            AddItem(pMenu, "Shortest by length", (s, e) => RunJob(() => FindShortestPath(CONST.LENGTH_CRITERIA)));
+            AddItem(pMenu, "Shortest by cost", (s, e) => RunJob(() => FindShortestPath(CONST.COST_CRITERIA)));
+            AddItem(pMenu, "Multi-path", (s, e) => RunJob(MakeMultiPath));
+            AddItem(pMenu, "Two-way streets", (s, e) => RunJob(MakeTwoWayStreets));
+
+            pMenu = AddMenu("Export");
+            pMenu.DropDownItems.Add(new ToolStripLabel("Radius, m"));
+            pRadiusTextBox.Text = "1500";
+            pMenu.DropDownItems.Add(pRadiusTextBox);
+            pMenuItem = AddItem(pMenu, "Only best paths", null);
+            pMenuItem.CheckOnClick = true;
+            pMenuItem.CheckedChanged += (s, e) => bOnlyBestPath = ((ToolStripMenuItem)s).Checked;
+            AddItem(pMenu, "Spanning trees, all...", (s, e) => RunWithFileToSave("AllSpanningTrees.csv", f => ExportSpanningTrees(f, false)));
+            AddItem(pMenu, "Spanning trees, final...", (s, e) => RunWithFileToSave("FinalSpanningTrees.csv", f => ExportSpanningTrees(f, true)));
+            AddItem(pMenu, "Lot paths...", (s, e) => RunWithFileToSave("LotPaths.csv", ExportLotPaths));
+            AddItem(pMenu, "Lot route details...", (s, e) => RunWithFileToSave("LotRouteDetails.csv", ExportLotRouteDetails));
+            AddItem(pMenu, "All lot routes...", (s, e) => RunWithFileToSave("AllLotRoutes.csv", ExportAllLotRoutes));
+            AddItem(pMenu, "Link vertices...", (s, e) => RunWithFile("Link vertices", f => RunWithFileToSave("LinkVertices.csv", o => ExportLinkVertices(f, o))));
 
             pStatusStrip.Items.Add(pStatusLabel);
             Controls.Add(pictureBox1);
@@ -115,10 +144,20 @@ namespace Dijkstra
         }
 
         // ----------------------------------------------------------------------
+        void RunWithFileToSave(string strDefaultName, Action<string> pJob)
+        {
+            SaveFileDialog pDialog = new SaveFileDialog();
+            pDialog.FileName = strDefaultName;
+            if (pDialog.ShowDialog(this) == DialogResult.OK)
+                RunJob(() => pJob(pDialog.FileName));
+        }
+
+        // ----------------------------------------------------------------------
         public void LoadNodes(string FileName)
         {
             pGraph = new tGraph();
             pGraph.pFormMain = this;
+            pPathFound.Clear();
 
             pGraph.bLoadNodesFromExcel(FileName);
             if (!pGraph.bWhetherNodesAreArrangedInFile(FileName))
@@ -145,6 +184,136 @@ namespace Dijkstra
 
             strLastResult = "Lots loaded";
             UpdateView();
+        }
+
+        // ----------------------------------------------------------------------
+        void CheckBegAndEnd(bool bEndNeeded)
+        {
+            if (pGraph.pNodeBeg == null || (bEndNeeded && pGraph.pNodeEnd == null))
+                throw new Exception(bEndNeeded ? "Pick BEG (left click) and END (right click) first" : "Pick BEG (left click) first");
+        }
+
+        // ----------------------------------------------------------------------
+        public void FindShortestPath(int WhatIsCriteria)
+        {
+            CheckBegAndEnd(true);
+
+            PathCriteria = WhatIsCriteria;
+            bShowMultiPath = false;
+            pGraph.FindPath(pGraph.pNodeBeg, pGraph.pNodeEnd, WhatIsCriteria, NoLengthLimitation, pPathFound);
+            if (pPathFound.Count == 0)
+            {
+                strLastResult = "No path";
+                throw new Exception("No path from BEG to END");
+            }
+
+            strLastResult = "Path: " + pPathFound.Count + " edges, length " + COMMON.MyRound(pGraph.pNodeEnd.AccumLength, 1)
+                          + ", cost " + COMMON.MyRound(pGraph.pNodeEnd.AccumCost, 1);
+            UpdateView();
+        }
+
+        // ----------------------------------------------------------------------
+        public void MakeMultiPath()
+        {
+            CheckBegAndEnd(true);
+
+            pPathFound.Clear();
+            pGraph.MakeMultiPath();
+            bShowMultiPath = true;
+
+            strLastResult = "Multi-path: " + pGraph.pListOfPaths.Count + " paths";
+            UpdateView();
+        }
+
+        // ----------------------------------------------------------------------
+        public void MakeTwoWayStreets()
+        {
+            int AmountOfEdges = pGraph.AmountOfEdges;
+
+            pGraph.ProvideReverseEdgesGuaranteed();
+            pGraph.StoreToReserveCopy();
+
+            strLastResult = (pGraph.AmountOfEdges - AmountOfEdges) + " reverse edges added";
+            UpdateView();
+        }
+
+        // ----------------------------------------------------------------------
+        double GetRadius()
+        {
+            double Radius;
+
+            if (!double.TryParse(pRadiusTextBox.Text, out Radius))
+                throw new Exception("Radius should be a number of metres: " + pRadiusTextBox.Text);
+
+            return Radius;
+        }
+
+        // ----------------------------------------------------------------------
+        public void ExportSpanningTrees(string FileName, bool bFinalOnly)
+        {
+            tGraph pSubGraph = new tGraph();
+
+            CheckBegAndEnd(false);
+            pSubGraph.SetAsSubGraph(pGraph, pGraph.pNodeBeg, GetRadius());
+
+            using (StreamWriter pWriter = new StreamWriter(FileName))
+            {
+                if (bFinalOnly)
+                    pSubGraph.ExportFinalSpanningTreesInCSV(pWriter, pGraph.pNodeBeg, NoLengthLimitation, bOnlyBestPath);
+                else
+                    pSubGraph.ExportAllSpanningTreesInCSV(pWriter, pGraph.pNodeBeg, NoLengthLimitation);
+            }
+
+            strLastResult = "Spanning trees of " + pSubGraph.AmountOfNodes + " nodes written";
+        }
+
+        // ----------------------------------------------------------------------
+        void ExportFromBeg(string FileName, string strHeader, Action<StreamWriter, double> pExport)
+        {
+            double Radius;
+
+            CheckBegAndEnd(false);
+            Radius = GetRadius();
+
+            using (StreamWriter pWriter = new StreamWriter(FileName))
+            {
+                pWriter.WriteLine(strHeader);
+                pExport(pWriter, Radius);
+            }
+
+            strLastResult = "Written: " + Path.GetFileName(FileName);
+        }
+
+        // ----------------------------------------------------------------------
+        public void ExportLotPaths(string FileName)
+        {
+            ExportFromBeg(FileName, "ORIGIN,ORIGIN_LOT,RouteType,Route_ID,LOT_NODE,NN,Number,Node_ID,LINK,Angle,AccumLength,AccumCost,AccumPP,AccumPPFree",
+                (w, Radius) => pGraph.pNodeBeg.ExportLOT_PathsCSV(w, FirstRouteNumber, Radius, MaxAmountOfLots, AmountOfIteration, CostTreshFactor, bOnlyBestPath));
+        }
+
+        // ----------------------------------------------------------------------
+        public void ExportLotRouteDetails(string FileName)
+        {
+            ExportFromBeg(FileName, "RouteID,Node0,Node1,NNodes,Number,Node_ID,LINK,Angle,Turn,StreetE,StreetH,AccumLength,AccumCost,AccumPP,AccumPPFree",
+                (w, Radius) => pGraph.pNodeBeg.ExportToLotRouteDetailsTable(w, FirstRouteNumber, Radius, NoLengthLimitation, MaxAmountOfLots, AmountOfIteration, CostTreshFactor));
+        }
+
+        // ----------------------------------------------------------------------
+        public void ExportAllLotRoutes(string FileName)
+        {
+            ExportFromBeg(FileName, "RouteID,Node0,Node1,RouteType,NNodes,AccumLength,AccumCost,AccumPP,AccumPPFree,LotName,Description,Price,MinLat,MaxLat,MinLon,MaxLon",
+                (w, Radius) => pGraph.pNodeBeg.ExportToAllLotRoutesTable(w, FirstRouteNumber, Radius, NoLengthLimitation, MaxAmountOfLots, AmountOfIteration, CostTreshFactor));
+        }
+
+        // ----------------------------------------------------------------------
+        public void ExportLinkVertices(string InputFileName, string FileName)
+        {
+            pGraph.LoadEdgesSeptemberFromCSV(InputFileName);
+
+            using (StreamWriter pWriter = new StreamWriter(FileName))
+                pGraph.ExportEdgesSeptemberInCSV(pWriter);
+
+            strLastResult = "Written: " + Path.GetFileName(FileName);
         }
 
         // ----------------------------------------------------------------------
@@ -234,6 +403,17 @@ namespace Dijkstra
                 return;
 
             pGraph.Draw(g, Color.Orange, Color.White);
+
+            foreach (tEdge pEdge in pPathFound)
+            {
+                pEdge.Draw(g, Color.LightGreen);
+                pEdge.pNodeEnd.Draw(g, Color.LightGreen, PathCriteria == CONST.LENGTH_CRITERIA, PathCriteria == CONST.COST_CRITERIA, bDrawNodeID, false);
+            }
+
+            if (bShowMultiPath)
+                for (int i = 0; i < pGraph.pListOfPaths.Count; i++)
+                    foreach (tEdge pEdge in pGraph.pListOfPaths[i].pListOfEdges)
+                        pEdge.Draw(g, COMMON.pColors[i % COMMON.pColors.Length]);
 
             foreach (tNode pNode in pGraph.pNodes)
                 if (pNode.bThisNodeIsLot)
