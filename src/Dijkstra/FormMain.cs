@@ -39,6 +39,10 @@ namespace Dijkstra
         ToolStripStatusLabel pStatusLabel = new ToolStripStatusLabel();
         ToolStripMenuItem pMenuItemNodeID;
         int PathCriteria = CONST.LENGTH_CRITERIA;
+        Timer pGameTimer = new Timer();
+        int GameTickCounter = 0;
+        double MapScaleView = 1.0;
+        tPoint pPointParkOffered = null;
         bool bShowMultiPath = false;
 
         const double MapPhi = Math.PI / 4;
@@ -46,6 +50,8 @@ namespace Dijkstra
         const double NoLengthLimitation = 1e10;
         const int FirstRouteNumber = 1, MaxAmountOfLots = 7, AmountOfIteration = 3;
         const double CostTreshFactor = 1.2;
+        const double GameSemiSizeGround = 20;
+        const int GameTicksASecond = 25;
 
         // ----------------------------------------------------------------------
         public FormMain()
@@ -94,6 +100,18 @@ namespace Dijkstra
             AddItem(pMenu, "Lot route details...", (s, e) => RunWithFileToSave("LotRouteDetails.csv", ExportLotRouteDetails));
             AddItem(pMenu, "All lot routes...", (s, e) => RunWithFileToSave("AllLotRoutes.csv", ExportAllLotRoutes));
             AddItem(pMenu, "Link vertices...", (s, e) => RunWithFile("Link vertices", f => RunWithFileToSave("LinkVertices.csv", o => ExportLinkVertices(f, o))));
+
+            pMenu = AddMenu("Parking");
+            AddItem(pMenu, "Generate", (s, e) => RunJob(GenerateStreetParkings));
+            AddItem(pMenu, "Save...", (s, e) => RunWithFileToSave("StreetParkings.csv", SaveStreetParkings));
+            AddItem(pMenu, "Load...", (s, e) => RunWithFile("Street parkings", LoadStreetParkings));
+
+            pMenu = AddMenu("Game");
+            AddItem(pMenu, "Set up...", (s, e) => { pSetUpForm.SetEdges(pGraph.pEdges); pSetUpForm.ShowDialog(this); UpdateView(); });
+            AddItem(pMenu, "Start", (s, e) => RunJob(StartGame));
+            AddItem(pMenu, "Stop", (s, e) => StopGame("Game stopped at " + COMMON.MyRound(prTimeGame, 1) + " s"));
+            pGameTimer.Interval = 40;
+            pGameTimer.Tick += (s, e) => GameTick();
 
             pStatusStrip.Items.Add(pStatusLabel);
             Controls.Add(pictureBox1);
@@ -317,6 +335,138 @@ namespace Dijkstra
         }
 
         // ----------------------------------------------------------------------
+        public void GenerateStreetParkings()
+        {
+            pGraph.MakeStreetParkingsForAllGraph(pSetUpForm.pParamPage.PinitialMainRoad, pSetUpForm.pParamPage.PinitialOtherRoad);
+
+            strLastResult = "Street parking places generated";
+            UpdateView();
+        }
+
+        // ----------------------------------------------------------------------
+        public void SaveStreetParkings(string FileName)
+        {
+            using (StreamWriter pWriter = new StreamWriter(FileName))
+                pGraph.SaveStreetParkingsForAllGraph(pWriter);
+
+            strLastResult = "Written: " + Path.GetFileName(FileName);
+        }
+
+        // ----------------------------------------------------------------------
+        public void LoadStreetParkings(string FileName)
+        {
+            pGraph.LoadStreetParkingsForAllGraph(FileName);
+
+            strLastResult = "Street parking places loaded";
+            UpdateView();
+        }
+
+        // ----------------------------------------------------------------------
+        public void StartGame()
+        {
+            tParamPage pParamPage = pSetUpForm.pParamPage;
+
+            if (bGameMode)
+                return;
+
+            pSetUpForm.SetEdges(pGraph.pEdges);
+            if (pSetUpForm.pInitialGameEdge == null)
+                throw new Exception("Load the edges first");
+
+            pCar = new tCar(this);
+            pCar.Feng = SetUpForm.DraftForceValues[pParamPage.DraftForceIndex];
+            pCar.BreakAcceleration = SetUpForm.DecelerationValues[pParamPage.DecelerationIndex];
+            pCar.SetVelocityMax(SetUpForm.MaxCarSpeedValues[pParamPage.MaxCarSpeedIndex]);
+
+            if (pGraph.GetTotalAmountOfStreetParking() == 0)
+                pGraph.MakeStreetParkingsForAllGraph(pParamPage.PinitialMainRoad, pParamPage.PinitialOtherRoad);
+
+            pCar.SetNewEdgeCurrent(pSetUpForm.pInitialGameEdge);
+
+            pStreamWriterOutJunction = new StreamWriter("Junctions.csv");
+            pStreamWriterOutJunction.WriteLine("Time,NodeID,Edge,Chosen");
+
+            prTimeGame = 0;
+            GameTickCounter = 0;
+            pPointParkOffered = null;
+            MapScaleView = ScaleView;
+            bGameMode = true;
+            pCar.SetScreenOriginByCurrentPositionAndOrientation(pScreenOrigin);
+            pGameTimer.Start();
+            UpdateView();
+        }
+
+        // ----------------------------------------------------------------------
+        int GetAmountOfOccupiedPlaces(bool bMainRoad)
+        {
+            int Amount = 0;
+
+            foreach (tEdge pEdge in pGraph.pEdges)
+                if ((pEdge.StreetType == CONST.STREET_TYPE_MAIN_ROAD) == bMainRoad)
+                    foreach (tPoint pPlace in pEdge.pListOfGameParking)
+                        if (pPlace.GetParameter() == CONST.PARAM_RED)
+                            Amount++;
+
+            return Amount;
+        }
+
+        // ----------------------------------------------------------------------
+        public void GameTick()
+        {
+            tParamPage pParamPage = pSetUpForm.pParamPage;
+
+            if (!bGameMode)
+                return;
+
+            prTimeGame += 0.04;
+            if (!pCar.bMakeStep())
+            {
+                StopGame("The street ends: game over at " + COMMON.MyRound(prTimeGame, 1) + " s");
+                return;
+            }
+
+            if (++GameTickCounter % GameTicksASecond == 0)
+                pGraph.ChangeStreetParking((int)(SetUpForm.PvacateValues[pParamPage.PvacateMainRoadIndex] * GetAmountOfOccupiedPlaces(true)),
+                                           (int)(SetUpForm.PvacateValues[pParamPage.PvacateOtherRoadIndex] * GetAmountOfOccupiedPlaces(false)));
+
+            pCar.SetScreenOriginByCurrentPositionAndOrientation(pScreenOrigin);
+            UpdateView();
+        }
+
+        // ----------------------------------------------------------------------
+        public void Park()
+        {
+            tEdge pEdge = pCar.GetEdgeCurrent();
+
+            if (!bGameMode || pPointParkOffered == null || pCar.GetSpeed() > SetUpForm.VelocityOfReadyToParkValues[pSetUpForm.pParamPage.VelocityOfReadyToParkIndex])
+                return;
+
+            pPointParkOffered.SetParameter(CONST.PARAM_RED);
+            StopGame("Parked on " + pEdge.StreetE + " (link " + pEdge.ObjectID + ", " + COMMON.MyRound(pEdge.GetAlongDistanceToNodeBeg(pPointParkOffered.N, pPointParkOffered.E), 1)
+                   + " m from node " + pEdge.pNodeBeg.NodeID + ") at " + COMMON.MyRound(prTimeGame, 1) + " s");
+        }
+
+        // ----------------------------------------------------------------------
+        public void StopGame(string strMessage)
+        {
+            if (!bGameMode)
+                return;
+
+            pGameTimer.Stop();
+            bGameMode = false;
+            pStreamWriterOutJunction.Dispose();
+            pStreamWriterOutJunction = null;
+
+            pScreenOrigin.ResetAngles();
+            ScaleView = MapScaleView;
+
+            strLastResult = strMessage;
+            UpdateView();
+            if (Visible)
+                MessageBox.Show(this, strMessage);
+        }
+
+        // ----------------------------------------------------------------------
         public void UpdateView()
         {
             SetCamera();
@@ -333,6 +483,13 @@ namespace Dijkstra
             int W = Math.Max(pictureBox1.Width, 2);
             int H = Math.Max(pictureBox1.Height, 2);
             double Alpha = Math.PI / 2, Phi = MapPhi;
+
+            if (bGameMode)
+            {
+                Alpha = SetUpForm.AlphaValues[pSetUpForm.pParamPage.AlphaIndex] * Math.PI / 180;
+                Phi = SetUpForm.PhiValues[pSetUpForm.pParamPage.PhiIndex] * Math.PI / 180;
+                ScaleView = GameSemiSizeGround / (H / 2);
+            }
 
             pCamera.SetSimple(W, H);
             pCameraPosition.SetCamera(pCamera, 0);
@@ -390,7 +547,10 @@ namespace Dijkstra
             pGraphicsCurrent = e.Graphics;
             SetCamera();
 
-            DrawMap(e.Graphics);
+            if (bGameMode)
+                DrawGame(e.Graphics);
+            else
+                DrawMap(e.Graphics);
 
             pGraphicsCurrent = null;
         }
@@ -418,6 +578,41 @@ namespace Dijkstra
             foreach (tNode pNode in pGraph.pNodes)
                 if (pNode.bThisNodeIsLot)
                     pNode.Draw(g, Color.LightGreen, false, false, bDrawNodeID, true);
+        }
+
+        // ----------------------------------------------------------------------
+        void DrawGame(Graphics g)
+        {
+            tParamPage pParamPage = pSetUpForm.pParamPage;
+            tEdge pEdgeCurrent = pCar.GetEdgeCurrent(), pEdgeNext = pCar.GetEdgeNext();
+            tPoint pPointNotOffered;
+            double Radius = SetUpForm.RadiusOfViewValues[pParamPage.RadiusOfViewIndex];
+            double Xcar, Ycar;
+            int Free, Occupied, FreeNext = 0, OccupiedNext = 0, w, h;
+
+            g.Clear(Color.FromArgb(pParamPage.R, pParamPage.G, pParamPage.B));
+            pGraph.Draw(g, Color.Orange, Color.White);
+
+            pEdgeCurrent.DrawGameParking(g, Radius, out pPointParkOffered, out Free, out Occupied, false,
+                                         pCar.GetSpeed() <= SetUpForm.VelocityOfReadyToParkValues[pParamPage.VelocityOfReadyToParkIndex]);
+            if (pEdgeNext != null)
+                pEdgeNext.DrawGameParking(g, Radius, out pPointNotOffered, out FreeNext, out OccupiedNext, true, false);
+
+            pEdgeCurrent.DrawAsArrowCurrent(g, Color.Yellow);
+            if (pEdgeNext != null)
+                pEdgeNext.DrawAsArrowNext(g, Color.Yellow, true);
+
+            pCar.GetXY(out Xcar, out Ycar);
+            if (bGetScreenCoordinates(Xcar, Ycar, out w, out h))
+            {
+                g.FillRectangle(Brushes.Blue, w - iCarSize / 4, h - iCarSize / 2, iCarSize / 2, iCarSize);
+                g.DrawRectangle(Pens.White, w - iCarSize / 4, h - iCarSize / 2, iCarSize / 2, iCarSize);
+            }
+
+            pStatusLabel.Text = "Time: " + COMMON.MyRound(prTimeGame, 1) + " s   Speed: " + COMMON.MyRound(pCar.GetSpeed(), 1)
+                              + "   Cruise control: " + (pCar.bCruiseControlOn ? "on" : "off")
+                              + "   Free places: " + (Free + FreeNext) + "   Occupied: " + (Occupied + OccupiedNext)
+                              + "   " + pEdgeCurrent.StreetE;
         }
 
         // ----------------------------------------------------------------------
@@ -472,7 +667,23 @@ namespace Dijkstra
                 return true;
             }
 
-            return base.ProcessCmdKey(ref msg, keyData);
+            switch (keyData)
+            {
+                case Keys.Left:  pCar.ChangeEdgeToLeft();  break;
+                case Keys.Right: pCar.ChangeEdgeToRight(); break;
+                case Keys.Up:    pCar.Accelerate();        break;
+                case Keys.Down:  pCar.Break();             break;
+                case Keys.C:
+                    if (pCar.bCruiseControlOn)
+                        pCar.DesactivateCruiseControl();
+                    else
+                        pCar.ActivateCruiseControl();
+                    break;
+                case Keys.P: Park(); return true;
+                default: return base.ProcessCmdKey(ref msg, keyData);
+            }
+            UpdateView();
+            return true;
         }
     }
 
