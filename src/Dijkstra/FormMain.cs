@@ -110,6 +110,8 @@ namespace Dijkstra
             AddItem(pMenu, "Set up...", (s, e) => { pSetUpForm.SetEdges(pGraph.pEdges); pSetUpForm.ShowDialog(this); UpdateView(); });
             AddItem(pMenu, "Start", (s, e) => RunJob(StartGame));
             AddItem(pMenu, "Stop", (s, e) => StopGame("Game stopped at " + COMMON.MyRound(prTimeGame, 1) + " s"));
+            pMenuStrip.Items.Add(new ToolStripMenuItem("Collision", null, (s, e) => new CollisionForm().Show()));
+
             pGameTimer.Interval = 40;
             pGameTimer.Tick += (s, e) => GameTick();
 
