@@ -473,9 +473,10 @@ namespace Dijkstra
         {
             SetCamera();
 
-            pStatusLabel.Text = "Nodes: " + pGraph.AmountOfNodes + "   Edges: " + pGraph.AmountOfEdges
-                              + "   Lots: " + pGraph.AmountOfLots + "   Parking places: " + pGraph.GetTotalAmountOfStreetParking()
-                              + "   " + strLastResult;
+            if (!bGameMode)
+                pStatusLabel.Text = "Nodes: " + pGraph.AmountOfNodes + "   Edges: " + pGraph.AmountOfEdges
+                                  + "   Lots: " + pGraph.AmountOfLots + "   Parking places: " + pGraph.GetTotalAmountOfStreetParking()
+                                  + "   " + strLastResult;
             pictureBox1.Invalidate();
         }
 
