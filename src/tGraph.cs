@@ -1174,6 +1174,10 @@ public class tGraph
             pEdge.PP        = PP;
             pEdge.StreetE   = strArray[Column_StreetE];
             if( Column_StreetH != CONST.EMPTY ) pEdge.StreetH = strArray[Column_StreetH];
+            if( Column_MinLat != CONST.EMPTY ) pEdge.MinLat = Convert.ToDouble( strArray[Column_MinLat] );
+            if( Column_MaxLat != CONST.EMPTY ) pEdge.MaxLat = Convert.ToDouble( strArray[Column_MaxLat] );
+            if( Column_MinLon != CONST.EMPTY ) pEdge.MinLon = Convert.ToDouble( strArray[Column_MinLon] );
+            if( Column_MaxLon != CONST.EMPTY ) pEdge.MaxLon = Convert.ToDouble( strArray[Column_MaxLon] );
             pEdge.ObjectID  = ObjectID;
             pEdge.bLpermit = bLpermit;
             pEdge.bRpermit = bRpermit;

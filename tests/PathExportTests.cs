@@ -94,7 +94,7 @@ public class PathExportTests
     }
 
     [Fact]
-    public void AllLotRoutesHaveOneRowPerLotAndRadiusMustBeANumber()
+    public void AllLotRoutesHaveOneRowPerLotWithItsBoundsAndRadiusMustBeANumber()
     {
         FormMain pForm = LoadWithBegEnd("11", null);
         string strFile = Path.GetTempFileName();
@@ -107,9 +107,27 @@ public class PathExportTests
         Assert.Equal(new[] { "11", "14", "Shortest", "3", "300", "300" }, pRows[0].Skip(1).Take(6).ToArray());
         Assert.Equal(new[] { "Central Lot", "Underground", "12" }, pRows[0].Skip(9).Take(3).ToArray());
         Assert.Equal(new[] { "11", "31", "Shortest", "2", "200", "200" }, pRows[1].Skip(1).Take(6).ToArray());
+        Assert.Equal(new[] { "31.77", "31.77", "35.21", "35.21317" }, pRows[0].Skip(12).ToArray());
+        Assert.Equal(new[] { "31.77", "31.7718", "35.21", "35.21" }, pRows[1].Skip(12).ToArray());
 
         pForm.pRadiusTextBox.Text = "far";
         Assert.Throws<Exception>(() => pForm.ExportAllLotRoutes(strFile));
+    }
+
+    [Fact]
+    public void LotPathsAfterMultiPathKeepLengthsAndCosts()
+    {
+        FormMain pForm = LoadWithBegEnd("11", "14");
+        string strBefore = Path.GetTempFileName();
+        string strAfter = Path.GetTempFileName();
+        pForm.ExportLotPaths(strBefore);
+
+        pForm.MakeMultiPath();
+        pForm.ExportLotPaths(strAfter);
+
+        Assert.Equal(File.ReadAllLines(strBefore), File.ReadAllLines(strAfter));
+        pForm.FindShortestPath(CONST.LENGTH_CRITERIA);
+        Assert.Equal(300, pForm.pGraph.pNodeEnd.AccumLength, 6);
     }
 
     [Fact]

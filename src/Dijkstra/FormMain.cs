@@ -239,6 +239,7 @@ namespace Dijkstra
 
             pPathFound.Clear();
             pGraph.MakeMultiPath();
+            pGraph.StoreToReserveCopy();
             bShowMultiPath = true;
 
             strLastResult = "Multi-path: " + pGraph.pListOfPaths.Count + " paths";
