@@ -105,26 +105,29 @@ public class GameTests
     }
 
     [Fact]
-    public void ParkingOnTheOfferedPlaceOccupiesItAndStopsTheGame()
+    public void ParkingOnlyOnThePlaceOfferedWithinSevenMetresOccupiesItAndStopsTheGame()
     {
-        FormMain pForm = StartOnSouthSt(p => { p.PinitialOtherRoad = 0; p.PinitialMainRoad = 0; });
+        FormMain pForm = StartOnSouthSt(p => { p.PinitialOtherRoad = 0; p.PinitialMainRoad = 0; p.PvacateMainRoadIndex = 0; p.PvacateOtherRoadIndex = 0; });
         tEdge pEdge = pForm.pGraph.GetEdgeByObjectID("101");
         Bitmap pBitmap = new Bitmap(pForm.GetPictureBox1().Width, pForm.GetPictureBox1().Height);
+        tPoint pPlace = pEdge.pListOfGameParking.OrderBy(p => Math.Abs(pEdge.GetAlongDistanceToNodeBeg(p.N, p.E) - 50)).First();
+        double Along = pEdge.GetAlongDistanceToNodeBeg(pPlace.N, pPlace.E);
+        foreach (tPoint p in pEdge.pListOfGameParking.Where(p => p != pPlace))
+            p.SetParameter(CONST.PARAM_RED);
 
-        for (int i = 0; i < 100; i++)
-            pForm.GameTick();
-        pForm.pCar.Break();
+        for (int i = 0; i < 6; i++)
+            pForm.pCar.Break();
         pForm.GetPictureBox1().DrawToBitmap(pBitmap, new Rectangle(Point.Empty, pBitmap.Size));
         pForm.Park();
         Assert.True(pForm.bGameMode);
 
-        for (int i = 0; i < 5; i++)
-            pForm.pCar.Break();
+        while (pForm.pCar.GetAlongCurrent() < Along - 6.5)
+            pForm.GameTick();
         pForm.GetPictureBox1().DrawToBitmap(pBitmap, new Rectangle(Point.Empty, pBitmap.Size));
         pForm.Park();
 
         Assert.False(pForm.bGameMode);
-        Assert.StartsWith("Parked on South_St (link 101", pForm.strLastResult);
-        Assert.Equal(1, pEdge.pListOfGameParking.Count(p => p.GetParameter() == CONST.PARAM_RED));
+        Assert.StartsWith("Parked on South_St (link 101, " + COMMON.MyRound(Along, 1) + " m from node 11)", pForm.strLastResult);
+        Assert.Equal(CONST.PARAM_RED, pPlace.GetParameter());
     }
 }

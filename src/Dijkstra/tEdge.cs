@@ -643,6 +643,7 @@ namespace Dijkstra
         pFormMain.pCameraPosition.bGetHorizontalEllipseScreenCoordinates( pPointPark, 2, ref rect);
         Gr.FillEllipse( new SolidBrush( Color.Green), rect);
       }
+      else pPointPark = null;
     }
 
     // ----------------------------------------------------------------------
