@@ -121,7 +121,7 @@ public class GameTests
         pForm.Park();
         Assert.True(pForm.bGameMode);
 
-        while (pForm.pCar.GetAlongCurrent() < Along - 6.5)
+        while (pForm.bGameMode && pForm.pCar.GetAlongCurrent() < Along - 6.5)
             pForm.GameTick();
         pForm.GetPictureBox1().DrawToBitmap(pBitmap, new Rectangle(Point.Empty, pBitmap.Size));
         pForm.Park();
