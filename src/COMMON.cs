@@ -483,9 +483,12 @@ public class COMMON
                 }
             }
 
+            MultMatrix(ppSiT, ppMatrixT, ppT, N);
+            MultMatrix(ppT, ppSi, ppMatrixT, N);
             ppMatrixT[S, S1] = 0;
             ppMatrixT[S1, S] = 0;
 
+            MultMatrix(ppOwnVectors, ppSi, ppT, N);
             for (k = 0; k < N; k++)
             {
                 for (l = 0; l < N; l++)

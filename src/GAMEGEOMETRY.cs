@@ -86,17 +86,18 @@ public class tSectorAngle2PI
         double Angle0;
         double Angle1;
         if (this.bIsItFullCircle || pSectorAngleAnother.bIsItFullCircle) { pSectorAngleMerged = new tSectorAngle2PI(); pSectorAngleMerged.bIsItFullCircle = true; return pSectorAngleMerged; }
-        // When both ends of the other sector lie inside this one, a narrower other is contained,
-        // so this one is copied. One at least as wide must run round the rest of the circle, so
-        // the result is the full circle. The next test swaps the roles.
+        // When both ends of the other sector lie inside this one, the other is contained when it
+        // ends before this one does, counting from this start, so this one is copied. Otherwise
+        // it runs round the rest of the circle, so the result is the full circle. The next test
+        // swaps the roles.
         if (bWhetherAngleWithin(pSectorAngleAnother.AngleOfSectorStart) && bWhetherAngleWithin(pSectorAngleAnother.AngleOfSectorEnd))
         {
-            if (pSectorAngleAnother.AngleOfSectorWidth < AngleOfSectorWidth) pSectorAngleMerged = MakeCopy(); else { pSectorAngleMerged = new tSectorAngle2PI(); pSectorAngleMerged.bIsItFullCircle = true; };
+            if ((pSectorAngleAnother.AngleOfSectorStart - AngleOfSectorStart + 2.0 * Math.PI) % (2.0 * Math.PI) + pSectorAngleAnother.AngleOfSectorWidth <= AngleOfSectorWidth) pSectorAngleMerged = MakeCopy(); else { pSectorAngleMerged = new tSectorAngle2PI(); pSectorAngleMerged.bIsItFullCircle = true; };
             return pSectorAngleMerged;
         }
         if (pSectorAngleAnother.bWhetherAngleWithin(AngleOfSectorStart) && pSectorAngleAnother.bWhetherAngleWithin(AngleOfSectorEnd))
         {
-            if (AngleOfSectorWidth < pSectorAngleAnother.AngleOfSectorWidth) pSectorAngleMerged = pSectorAngleAnother.MakeCopy(); else { pSectorAngleMerged = new tSectorAngle2PI(); pSectorAngleMerged.bIsItFullCircle = true; };
+            if ((AngleOfSectorStart - pSectorAngleAnother.AngleOfSectorStart + 2.0 * Math.PI) % (2.0 * Math.PI) + AngleOfSectorWidth <= pSectorAngleAnother.AngleOfSectorWidth) pSectorAngleMerged = pSectorAngleAnother.MakeCopy(); else { pSectorAngleMerged = new tSectorAngle2PI(); pSectorAngleMerged.bIsItFullCircle = true; };
             return pSectorAngleMerged;
         }
 

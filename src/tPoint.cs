@@ -114,7 +114,7 @@ public class tPoint
         G = _G;
         B = _B;
     }
-    public void GetRGB(ushort _R, ushort _G, ushort _B)
+    public void GetRGB(out ushort _R, out ushort _G, out ushort _B)
     {
         _R = R;
         _G = G;

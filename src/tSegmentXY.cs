@@ -26,7 +26,7 @@ class tSegmentXY
 
     public double GetAngleInDegrees(tSegmentXY pSegmentAnother)
     {
-        double dAngle = Math.Acos(this.nX * pSegmentAnother.nX + this.nY * pSegmentAnother.nY) * 180 / Math.PI;
+        double dAngle = Math.Acos(Math.Max(-1.0, Math.Min(1.0, this.nX * pSegmentAnother.nX + this.nY * pSegmentAnother.nY))) * 180 / Math.PI;
         if (this.nX * pSegmentAnother.nY > this.nY * pSegmentAnother.nX)
             dAngle = -dAngle;
 

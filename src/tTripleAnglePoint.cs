@@ -811,7 +811,7 @@ public class tTripleAnglePoint
         }
 		else
         {
-			COMMON.VectorMultiplication(xXnew,xYnew,xZnew,zX,zY,zZ, out yXnew,out yYnew,out yZnew);
+			COMMON.VectorMultiplication(zX,zY,zZ,xXnew,xYnew,xZnew, out yXnew,out yYnew,out yZnew);
 			COMMON.bNormilize(ref yXnew,ref yYnew,ref yZnew);
 			COMMON.VectorMultiplication(xXnew,xYnew,xZnew,yXnew,yYnew,yZnew,out zXnew,out zYnew,out zZnew);
 		}
@@ -856,12 +856,12 @@ public class tTripleAnglePoint
     }
 
 	/// <summary>
-	/// y becomes the horizontal direction perpendicular to z, (zY, -zX, 0) normalised, and x = y ×
+	/// y becomes the horizontal direction perpendicular to z, (-zY, zX, 0) normalised, and x = y ×
 	/// z. A vertical z has no horizontal part, so the method returns with the axes unchanged.
 	/// </summary>
 	public void Set_xDown_zFixed()
 	{
-		double Nnew = zY, Enew = -zX, Anew = 0.0;
+		double Nnew = -zY, Enew = zX, Anew = 0.0;
 
 		if(!COMMON.bNormilize(ref Nnew, ref Enew, ref Anew)) return;
 
@@ -933,7 +933,7 @@ public class tTripleAnglePoint
 		double NewzZ = pPoint1.A - pPoint0.A;
 		if(!COMMON.bNormilize(ref NewzX, ref NewzY, ref NewzZ))
 		{
-			zX = 1; zY = 0; zZ = 0;
+			NewzX = 1; NewzY = 0; NewzZ = 0;
 		}
 		AssignNew_z(NewzX, NewzY, NewzZ);
 	}
