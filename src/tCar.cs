@@ -260,11 +260,14 @@ public class tCar
     }
     public void ActivateCruiseControl()
     {
+        tEdge pEdgeByCruiseControl;
         pPathCruiseControl.Clear();
         pFormMain.pGraph.FindPath(pEdgeCurrent.pNodeEnd,
                         pFormMain.pSetUpForm.pDestinationGameEdge.pNodeBeg, CONST.LENGTH_CRITERIA, (double)1e10, pPathCruiseControl);
-        if ((pEdgeNext = GetNextEdgeByCruiseControl()) == null)
+        if ((pEdgeByCruiseControl = GetNextEdgeByCruiseControl()) == null)
             DesactivateCruiseControl();
+        else
+            pEdgeNext = pEdgeByCruiseControl;
     }
     public void DesactivateCruiseControl()
     {

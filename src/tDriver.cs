@@ -36,7 +36,7 @@ class tDriver
             xY = 0;
         }
 
-        double yX = -xY, yY = xX, yZ = 1;
+        double yX = -xY, yY = xX, yZ = 0;
         double zX = 0, zY = 0, zZ = 1;
 
         pOrigin.Set_xX(xX);
@@ -98,9 +98,10 @@ class tDriver
         TriangelPoints[3].X = X1;
         TriangelPoints[3].Y = Y1;
 
-        gr.FillPolygon(new SolidBrush(Color.Red), TriangelPoints);
-        Pen blackPen = new Pen(Color.Blue);
-        gr.DrawPolygon(blackPen, TriangelPoints);
+        using (SolidBrush redBrush = new SolidBrush(Color.Red))
+            gr.FillPolygon(redBrush, TriangelPoints);
+        using (Pen blackPen = new Pen(Color.Blue))
+            gr.DrawPolygon(blackPen, TriangelPoints);
     }
     /////////////////////////////////////////////////////////////////////////////
     public void DrawVectorOfVelocity()
@@ -120,9 +121,12 @@ class tDriver
         TriangelPoints[3].X = (int)(X1 + 130 * vX - 20 * vY);
         TriangelPoints[3].Y = (int)(Y1 - 130 * vY - 20 * vX);
 
-        gr.DrawLine(new Pen(Color.Blue, 2), TriangelPoints[0].X, TriangelPoints[0].Y, TriangelPoints[1].X, TriangelPoints[1].Y);
-        gr.DrawLine(new Pen(Color.Blue, 2), TriangelPoints[1].X, TriangelPoints[1].Y, TriangelPoints[2].X, TriangelPoints[2].Y);
-        gr.DrawLine(new Pen(Color.Blue, 2), TriangelPoints[1].X, TriangelPoints[1].Y, TriangelPoints[3].X, TriangelPoints[3].Y);
+        using (Pen bluePen = new Pen(Color.Blue, 2))
+        {
+            gr.DrawLine(bluePen, TriangelPoints[0].X, TriangelPoints[0].Y, TriangelPoints[1].X, TriangelPoints[1].Y);
+            gr.DrawLine(bluePen, TriangelPoints[1].X, TriangelPoints[1].Y, TriangelPoints[2].X, TriangelPoints[2].Y);
+            gr.DrawLine(bluePen, TriangelPoints[1].X, TriangelPoints[1].Y, TriangelPoints[3].X, TriangelPoints[3].Y);
+        }
     }
     /////////////////////////////////////////////////////////////////////////////
     public bool bGetCollisionSector(tPedestrian pPedestrian, out bool bCollisionPrediction, tSectorAngle pSectorCollisionInGeodetic, out double TimeOfCollision, out bool bCollisionEventHappened)

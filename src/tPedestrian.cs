@@ -54,7 +54,7 @@ class tPedestrian
 		// The second axis is the heading turned a quarter turn, e.g. (1,0) gives (0,1).
 		double xv2 = -yv;
 		double yv2 = xv;
-		double zv2 = 1;
+		double zv2 = 0;
 
 
 		double xv3 = 0;
@@ -106,14 +106,19 @@ class tPedestrian
 		pMyCollisionForm.GeodeticToScreen(xd, yd, out scX, out scY);
 
 		// A 10-pixel square centred on the screen point.
-		graph.FillRectangle(new SolidBrush(clColor), scX - 5, scY - 5, 10, 10);
-		graph.DrawRectangle(new Pen(Color.Black), scX - 5, scY - 5, 10, 10);
+		using (SolidBrush pBrush = new SolidBrush(clColor))
+			graph.FillRectangle(pBrush, scX - 5, scY - 5, 10, 10);
+		using (Pen pPen = new Pen(Color.Black))
+			graph.DrawRectangle(pPen, scX - 5, scY - 5, 10, 10);
 
 		if(bCollisionPredictStatus)
-			graph.DrawRectangle(new Pen(Color.Red, 2), scX - 8, scY - 8, 16, 16);
+			using (Pen pPen = new Pen(Color.Red, 2))
+				graph.DrawRectangle(pPen, scX - 8, scY - 8, 16, 16);
 
 		// The label shows TimeOfCollision scaled by 0.1 to one decimal, e.g. 37 shows as 3.7.
 		if (bCollisionPredictStatus)
-			graph.DrawString(COMMON.MyRound(0.1 * TimeOfCollision, 1).ToString(), new System.Drawing.Font("Arial", 12, System.Drawing.FontStyle.Italic), new SolidBrush(clColor), new System.Drawing.Point(scX + 10, scY - 5));
+			using (System.Drawing.Font pFont = new System.Drawing.Font("Arial", 12, System.Drawing.FontStyle.Italic))
+			using (SolidBrush pBrush = new SolidBrush(clColor))
+				graph.DrawString(COMMON.MyRound(0.1 * TimeOfCollision, 1).ToString(), pFont, pBrush, new System.Drawing.Point(scX + 10, scY - 5));
 	}
 }

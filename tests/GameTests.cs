@@ -85,7 +85,7 @@ public class GameTests
     }
 
     [Fact]
-    public void CruiseControlFollowsTheRouteToTheDestinationStreet()
+    public void CruiseControlFollowsTheRouteToTheDestinationStreetAndWithoutARouteKeepsTheNextStreet()
     {
         FormMain pForm = StartOnSouthSt(p => { });
         pForm.pSetUpForm.pDestinationGameEdge = pForm.pGraph.GetEdgeByObjectID("117");
@@ -102,6 +102,15 @@ public class GameTests
 
         Assert.Equal(pRoute.Select(e => e.ObjectID), pVisited.Select(e => e.ObjectID));
         Assert.NotEqual("102", pVisited[1].ObjectID);
+
+        pForm = StartOnSouthSt(p => { });
+        pForm.pSetUpForm.pDestinationGameEdge = pForm.pGraph.GetEdgeByObjectID("102");
+        tEdge pNext = pForm.pCar.GetEdgeNext();
+        pForm.pCar.ActivateCruiseControl();
+        Assert.Same(pNext, pForm.pCar.GetEdgeNext());
+        DriveUntil(pForm, e => e.ObjectID != "101");
+        Assert.True(pForm.bGameMode);
+        pForm.StopGame("stop");
     }
 
     [Fact]
