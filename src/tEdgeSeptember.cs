@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class tEdgeSeptember
 {
@@ -41,7 +42,7 @@ public class tEdgeSeptember
                 HEADING = -1;
             DISTTOEND = COMMON.MyRound(pListOfVertices[i].DistToEnd, 1);
             pStreamWriter.WriteLine(LinkId.ToString() + "," + FNodeId.ToString() + "," + TNodeId.ToString() + "," + LINKTYPE + "," + Nvertices.ToString() + "," +
-                i.ToString() + "," + LAT.ToString() + "," + LON.ToString() + "," + HEADING.ToString() + "," + DISTTOEND.ToString());
+                i.ToString() + "," + LAT.ToString(CultureInfo.InvariantCulture) + "," + LON.ToString(CultureInfo.InvariantCulture) + "," + HEADING.ToString(CultureInfo.InvariantCulture) + "," + DISTTOEND.ToString(CultureInfo.InvariantCulture));
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.IO;
+using System.Globalization;
 using System.Drawing;
 
 using Dijkstra;
@@ -701,11 +702,11 @@ public class tGraph
                     pNodeSubGraphCenter.NodeID + "," +
                     ListOfNodesWithOutcomingEdges[i].NodeID +  ","  +    
                     (j+1).ToString() + ",   " +
-                    pEdge.pNodeBeg.NodeID + "," + COMMON.MyRound(pEdge.pNodeBeg.AccumLength,2) + "," + COMMON.MyRound(pEdge.pNodeBeg.AccumCost,2) + "," + 
-                    COMMON.MyRound(pEdge.pNodeBeg.AccumPPFree,2) + ",        " + 
-                    pEdge.pNodeEnd.NodeID + "," + COMMON.MyRound(pEdge.pNodeEnd.AccumLength,2) + "," + 
-                    COMMON.MyRound(pEdge.pNodeEnd.AccumCost,2) + "," + 
-                    COMMON.MyRound(pEdge.pNodeEnd.AccumPPFree,2) 
+                    pEdge.pNodeBeg.NodeID + "," + COMMON.MyRound(pEdge.pNodeBeg.AccumLength,2).ToString(CultureInfo.InvariantCulture) + "," + COMMON.MyRound(pEdge.pNodeBeg.AccumCost,2).ToString(CultureInfo.InvariantCulture) + "," + 
+                    COMMON.MyRound(pEdge.pNodeBeg.AccumPPFree,2).ToString(CultureInfo.InvariantCulture) + ",        " + 
+                    pEdge.pNodeEnd.NodeID + "," + COMMON.MyRound(pEdge.pNodeEnd.AccumLength,2).ToString(CultureInfo.InvariantCulture) + "," + 
+                    COMMON.MyRound(pEdge.pNodeEnd.AccumCost,2).ToString(CultureInfo.InvariantCulture) + "," + 
+                    COMMON.MyRound(pEdge.pNodeEnd.AccumPPFree,2).ToString(CultureInfo.InvariantCulture) 
                     );
             }
         }    
@@ -774,14 +775,14 @@ public class tGraph
                             if( n != 0 ) Angle = pPathMember[n].GetAngle( pPathMember[n-1] );
 			                else Angle = 0.0;
 
-                            strAngle        = COMMON.MyRound( Angle*180.0/Math.PI, 1 ).ToString();
+                            strAngle        = COMMON.MyRound( Angle*180.0/Math.PI, 1 ).ToString(CultureInfo.InvariantCulture);
 
                             StepID                      = k.ToString();
                             Node_1ID                    = pPathMember[n].pNodeEnd.NodeID;
-                            ToParkingAccumulatedLength  = COMMON.MyRound( pPathMember[n].pNodeEnd.AccumLength, 2 ).ToString();
-                            ToParkingAccumulatedCost    = COMMON.MyRound( pPathMember[n].pNodeEnd.AccumCost, 2 ).ToString();
-                            ToParkingPP                 = COMMON.MyRound( pPathMember[n].pNodeEnd.AccumPP, 2 ).ToString();
-                            ToParkingPPFree             = COMMON.MyRound( pPathMember[n].pNodeEnd.AccumPPFree, 2 ).ToString();
+                            ToParkingAccumulatedLength  = COMMON.MyRound( pPathMember[n].pNodeEnd.AccumLength, 2 ).ToString(CultureInfo.InvariantCulture);
+                            ToParkingAccumulatedCost    = COMMON.MyRound( pPathMember[n].pNodeEnd.AccumCost, 2 ).ToString(CultureInfo.InvariantCulture);
+                            ToParkingPP                 = COMMON.MyRound( pPathMember[n].pNodeEnd.AccumPP, 2 ).ToString(CultureInfo.InvariantCulture);
+                            ToParkingPPFree             = COMMON.MyRound( pPathMember[n].pNodeEnd.AccumPPFree, 2 ).ToString(CultureInfo.InvariantCulture);
                             EdgeObjectID                = pPathMember[n].ObjectID;
 
 
@@ -838,14 +839,14 @@ public class tGraph
                         if( n != 0 ) Angle = pPathMember[n].GetAngle( pPathMember[n-1] );
 			            else Angle = 0.0;
 
-                        strAngle        = COMMON.MyRound( Angle*180.0/Math.PI, 1 ).ToString();
+                        strAngle        = COMMON.MyRound( Angle*180.0/Math.PI, 1 ).ToString(CultureInfo.InvariantCulture);
 
                         StepID                      = k.ToString();
                         Node_1ID                    = pPathMember[n].pNodeEnd.NodeID;
-                        ToParkingAccumulatedLength  = COMMON.MyRound( pPathMember[n].pNodeEnd.AccumLength, 2 ).ToString();
-                        ToParkingAccumulatedCost    = COMMON.MyRound( pPathMember[n].pNodeEnd.AccumCost, 2 ).ToString();
-                        ToParkingPP                 = COMMON.MyRound( pPathMember[n].pNodeEnd.AccumPP, 2 ).ToString();
-                        ToParkingPPFree             = COMMON.MyRound( pPathMember[n].pNodeEnd.AccumPPFree, 2 ).ToString();
+                        ToParkingAccumulatedLength  = COMMON.MyRound( pPathMember[n].pNodeEnd.AccumLength, 2 ).ToString(CultureInfo.InvariantCulture);
+                        ToParkingAccumulatedCost    = COMMON.MyRound( pPathMember[n].pNodeEnd.AccumCost, 2 ).ToString(CultureInfo.InvariantCulture);
+                        ToParkingPP                 = COMMON.MyRound( pPathMember[n].pNodeEnd.AccumPP, 2 ).ToString(CultureInfo.InvariantCulture);
+                        ToParkingPPFree             = COMMON.MyRound( pPathMember[n].pNodeEnd.AccumPPFree, 2 ).ToString(CultureInfo.InvariantCulture);
                         EdgeObjectID                = pPathMember[n].ObjectID;
 
 
@@ -898,6 +899,8 @@ public class tGraph
         tItm pItm = new tItm();
 
         pReader = new StreamReader( FileName );
+        try
+        {
 
         strCSVLine = pReader.ReadLine();
 
@@ -983,7 +986,11 @@ public class tGraph
             pCubicConstruction.AddNode( pNodeNew );
         }
 
-        pReader.Dispose();
+        }
+        finally
+        {
+            pReader.Dispose();
+        }
 
         InitialPositionAllNodesOnScreen();
 
@@ -1003,6 +1010,8 @@ public class tGraph
         StreamReader pReader;
 
         pReader             = new StreamReader( FileName );
+        try
+        {
         strCSVLine          = pReader.ReadLine();
 
         while( true )
@@ -1034,7 +1043,11 @@ public class tGraph
             }
         }
 
-        pReader.Dispose();
+        }
+        finally
+        {
+            pReader.Dispose();
+        }
 
         return bSortedInFile;
     }
@@ -1117,7 +1130,8 @@ public class tGraph
             Column_PP       == CONST.EMPTY ||
             Column_PPFree   == CONST.EMPTY ||
             Column_LPermit  == CONST.EMPTY ||
-            Column_RPermit  == CONST.EMPTY )
+            Column_RPermit  == CONST.EMPTY ||
+            Column_StreetType == CONST.EMPTY )
             throw new Exception( "Heading should contain the fields: LINKID FNODE TNODE StreetE StreetType Length Cost\tPP PPFree LPermit RPermit.");
 
         while( true )
@@ -1163,8 +1177,8 @@ public class tGraph
 
             if( pNodeBeg == null || pNodeEnd == null) 
             {
-                MessageBox.Show("Error:");
-                return;
+                MessageBox.Show("Error: link " + ObjectID + " names a node that is not loaded");
+                break;
             }
             
             pEdge           = AddEdge( pNodeBeg, pNodeEnd );
@@ -1217,6 +1231,8 @@ public class tGraph
 
  
         pReader             = new StreamReader( FileName );
+        try
+        {
 
         strCSVLine = pReader.ReadLine();
 
@@ -1275,7 +1291,11 @@ public class tGraph
             else throw new Exception ("Lot ID " + strArrayOfStrings[Column_NodeID] + ": No such Node");
         }
 
-        pReader.Dispose();
+        }
+        finally
+        {
+            pReader.Dispose();
+        }
 
         return true;
     }
@@ -1649,6 +1669,8 @@ public class tGraph
             edge.pListOfGameParking.Clear();
 
         pReader             = new StreamReader( strFileName );
+        try
+        {
 
         strCSVLine = pReader.ReadLine();
         strCSVLine = strCSVLine.Replace( ",", " " );
@@ -1706,7 +1728,11 @@ public class tGraph
             pEdge.pListOfGameParking.Add( pPointParkingPlace );
         }
 
-        pReader.Dispose();
+        }
+        finally
+        {
+            pReader.Dispose();
+        }
     }
 
     public void ChangeStreetParking( int AmountToChangeForMainStreet, int AmountToChangeForOtherStreet )
@@ -1717,6 +1743,16 @@ public class tGraph
         int iEdge, iPlace;
 
         int Counter, Iterator;
+        int OccupiedMain = 0, OccupiedOther = 0;
+
+        foreach( tEdge edge in pEdges )
+            foreach( tPoint pPlace in edge.pListOfGameParking )
+                if( pPlace.GetParameter() == CONST.PARAM_RED )
+                {
+                    if( edge.StreetType == CONST.STREET_TYPE_MAIN_ROAD ) OccupiedMain++; else OccupiedOther++;
+                }
+        AmountToChangeForMainStreet     = Math.Min( AmountToChangeForMainStreet, OccupiedMain );
+        AmountToChangeForOtherStreet    = Math.Min( AmountToChangeForOtherStreet, OccupiedOther );
 
         if( AmountToChangeForMainStreet != 0 )
         {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 using System.IO;
+using System.Globalization;
 
 public class tNode
    {
@@ -373,8 +374,11 @@ public class tNode
 
         while(pListOfLotsAround.Count > MaxAmountOfLots)
            {
-            pListOfLotsAround.RemoveAt(MaxAmountOfLots);
-            pListOfDistanceOfLotsAround.RemoveAt(MaxAmountOfLots);
+            int Farthest = 0;
+            for(int i = 1; i < pListOfDistanceOfLotsAround.Count; i++)
+                if(pListOfDistanceOfLotsAround[i] > pListOfDistanceOfLotsAround[Farthest]) Farthest = i;
+            pListOfLotsAround.RemoveAt(Farthest);
+            pListOfDistanceOfLotsAround.RemoveAt(Farthest);
            }
        }
     //------------------------------------------------------------------
@@ -487,11 +491,11 @@ public class tNode
                             Angle = pCurrentPath[j].GetAngle(pCurrentPath[j - 1]);
                         else
                             Angle = 0;
-                        DistanceLot = COMMON.MyRound(Angle * 180 / Math.PI, 1).ToString();
-                        Cost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumLength, 2).ToString();
-                        AccumCost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumCost, 2).ToString();
-                        AccumPP = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPP, 2).ToString();
-                        AccumPPFree = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPPFree, 2).ToString();
+                        DistanceLot = COMMON.MyRound(Angle * 180 / Math.PI, 1).ToString(CultureInfo.InvariantCulture);
+                        Cost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumLength, 2).ToString(CultureInfo.InvariantCulture);
+                        AccumCost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumCost, 2).ToString(CultureInfo.InvariantCulture);
+                        AccumPP = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPP, 2).ToString(CultureInfo.InvariantCulture);
+                        AccumPPFree = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPPFree, 2).ToString(CultureInfo.InvariantCulture);
 
                         LATLons = pCurrentPath[j].ObjectID;
                         pStreamWriter.WriteLine(
@@ -587,12 +591,12 @@ public class tNode
                             Angle = pCurrentPath[j].GetAngle(pCurrentPath[j - 1]);
                         else
                             Angle = 0;
-                        DistanceLot = COMMON.MyRound(Angle * 180 / Math.PI, 1).ToString();
+                        DistanceLot = COMMON.MyRound(Angle * 180 / Math.PI, 1).ToString(CultureInfo.InvariantCulture);
 
-                        Cost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumLength, 2).ToString();
-                        AccumCost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumCost, 2).ToString();
-                        AccumPP = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPP, 2).ToString();
-                        AccumPPFree = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPPFree, 2).ToString();
+                        Cost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumLength, 2).ToString(CultureInfo.InvariantCulture);
+                        AccumCost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumCost, 2).ToString(CultureInfo.InvariantCulture);
+                        AccumPP = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPP, 2).ToString(CultureInfo.InvariantCulture);
+                        AccumPPFree = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPPFree, 2).ToString(CultureInfo.InvariantCulture);
 
                         LATLons = pCurrentPath[j].ObjectID;
                         pStreamWriter.WriteLine(
@@ -667,12 +671,12 @@ public class tNode
                             Angle = pCurrentPath[j].GetAngle(pCurrentPath[j - 1]);
                         else
                             Angle = 0;
-                        DistanceLot = COMMON.MyRound(Angle * 180 / Math.PI, 1).ToString();
+                        DistanceLot = COMMON.MyRound(Angle * 180 / Math.PI, 1).ToString(CultureInfo.InvariantCulture);
 
-                        Cost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumLength, 2).ToString();
-                        AccumCost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumCost, 2).ToString();
-                        AccumPP = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPP, 2).ToString();
-                        AccumPPFree = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPPFree, 2).ToString();
+                        Cost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumLength, 2).ToString(CultureInfo.InvariantCulture);
+                        AccumCost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumCost, 2).ToString(CultureInfo.InvariantCulture);
+                        AccumPP = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPP, 2).ToString(CultureInfo.InvariantCulture);
+                        AccumPPFree = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPPFree, 2).ToString(CultureInfo.InvariantCulture);
 
                         LATLons = pCurrentPath[j].ObjectID;
                         pStreamWriter.WriteLine(
@@ -742,7 +746,7 @@ public class tNode
                 if (j != 0)
                 {
                     Angle = pCurrentPath[j].GetAngle(pCurrentPath[j - 1]);
-                    AngleStr = COMMON.MyRound(Angle * 180 / Math.PI, 1).ToString();
+                    AngleStr = COMMON.MyRound(Angle * 180 / Math.PI, 1).ToString(CultureInfo.InvariantCulture);
                 }
                 else
                 {
@@ -764,10 +768,10 @@ public class tNode
 
                 Number = (z + 1).ToString();
                 Node = pCurrentPath[j].pNodeEnd.NodeID;
-                Length = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumLength, 2).ToString();
-                Cost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumCost, 2).ToString();
-                AccumPP = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPP, 2).ToString();
-                AccumPPFree = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPPFree, 2).ToString();
+                Length = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumLength, 2).ToString(CultureInfo.InvariantCulture);
+                Cost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumCost, 2).ToString(CultureInfo.InvariantCulture);
+                AccumPP = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPP, 2).ToString(CultureInfo.InvariantCulture);
+                AccumPPFree = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPPFree, 2).ToString(CultureInfo.InvariantCulture);
                 LATLons = pCurrentPath[j].ObjectID;
                 StreetE = pCurrentPath[j].StreetE;
                 StreetH = pCurrentPath[j].StreetH;
@@ -838,7 +842,7 @@ public class tNode
             Node1 = pCurrentPath[0].pNodeEnd.NodeID.ToString();
             RouteName = (pMyGraph.RouteNumber++).ToString();
             NNodes = pCurrentPath.Count.ToString();
-            URLLink = pCurrentPath[0].pNodeEnd.PriceOfLot.ToString();
+            URLLink = pCurrentPath[0].pNodeEnd.PriceOfLot.ToString(CultureInfo.InvariantCulture);
             LotName = pCurrentPath[0].pNodeEnd.strName;
             PaidOrNot = pCurrentPath[0].pNodeEnd.strDescription;
             MinLat = pCurrentPath[0].MinLat;
@@ -855,14 +859,14 @@ public class tNode
                 MinLon = Math.Min(MinLon, pCurrentPath[j].MinLon);
                 MaxLon = Math.Max(MaxLon, pCurrentPath[j].MaxLon);
 
-                BoundarieURL1 = COMMON.MyRound(MinLat, 5).ToString();
-                BoundarieURL2 = COMMON.MyRound(MaxLat, 5).ToString();
-                BoundarieURL3 = COMMON.MyRound(MinLon, 5).ToString();
-                BoundarieURL4 = COMMON.MyRound(MaxLon, 5).ToString();
-                Length = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumLength, 2).ToString();
-                Cost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumCost, 2).ToString();
-                AccumPP = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPP, 2).ToString();
-                AccumPPFree = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPPFree, 2).ToString();
+                BoundarieURL1 = COMMON.MyRound(MinLat, 5).ToString(CultureInfo.InvariantCulture);
+                BoundarieURL2 = COMMON.MyRound(MaxLat, 5).ToString(CultureInfo.InvariantCulture);
+                BoundarieURL3 = COMMON.MyRound(MinLon, 5).ToString(CultureInfo.InvariantCulture);
+                BoundarieURL4 = COMMON.MyRound(MaxLon, 5).ToString(CultureInfo.InvariantCulture);
+                Length = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumLength, 2).ToString(CultureInfo.InvariantCulture);
+                Cost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumCost, 2).ToString(CultureInfo.InvariantCulture);
+                AccumPP = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPP, 2).ToString(CultureInfo.InvariantCulture);
+                AccumPPFree = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPPFree, 2).ToString(CultureInfo.InvariantCulture);
 
                 if (j == 0)
                 {

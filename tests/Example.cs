@@ -1,4 +1,7 @@
+using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using Dijkstra;
 using Xunit;
 
@@ -36,5 +39,23 @@ static class Example
     public static tNode Node(FormMain pForm, string NodeID)
     {
         return pForm.pGraph.GetNodeWithThisNodeID(NodeID);
+    }
+
+    // Runs a job as the program runs where the decimal separator is a comma.
+    public static void InCommaCulture(Action pJob)
+    {
+        CultureInfo pCulture = Thread.CurrentThread.CurrentCulture;
+        int DelimeterType = FormMain.DecimalDelimeterType;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        FormMain.DecimalDelimeterType = CONST.COMMA_DELIMETER;
+        try
+        {
+            pJob();
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = pCulture;
+            FormMain.DecimalDelimeterType = DelimeterType;
+        }
     }
 }

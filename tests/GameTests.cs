@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Dijkstra;
 using Xunit;
 
@@ -15,7 +16,7 @@ public class GameTests
     }
 
     [Fact]
-    public void StreetParkingsSurviveSaveAndLoadAndUnknownStatusIsRefused()
+    public void StreetParkingsSurviveSaveAndLoadInAnyCultureAndChangeAndUnknownStatusIsRefused()
     {
         FormMain pForm = Example.Load();
         string strFile = Path.GetTempFileName();
@@ -33,6 +34,13 @@ public class GameTests
         Assert.Contains(CONST.PARAM_RED, pSaved.Select(x => (double)x));
         Assert.Equal(pSaved, Statuses(pFormLoaded));
         Assert.Empty(pForm.pGraph.GetEdgeByObjectID("120").pListOfGameParking);
+
+        Example.InCommaCulture(() => { pForm.SaveStreetParkings(strFile); pFormLoaded.LoadStreetParkings(strFile); });
+        Assert.Equal(pSaved, Statuses(pFormLoaded));
+
+        int Occupied = pSaved.Count(x => x == CONST.PARAM_RED);
+        Assert.True(Task.Run(() => pFormLoaded.pGraph.ChangeStreetParking(Occupied + 1, Occupied + 1)).Wait(10000));
+        Assert.Equal(Occupied, Statuses(pFormLoaded).Count(x => x == CONST.PARAM_RED));
 
         File.WriteAllText(strFile, "LinkID,X,Y,Status,Dist_To_Fnode\n101,220058.5,630857,PARKED,10\n");
         Exception ex = Assert.ThrowsAny<Exception>(() => pFormLoaded.LoadStreetParkings(strFile));

@@ -94,7 +94,7 @@ public class PathExportTests
     }
 
     [Fact]
-    public void AllLotRoutesHaveOneRowPerLotWithItsBoundsAndRadiusMustBeANumber()
+    public void AllLotRoutesHaveOneRowPerLotWithItsBoundsInAnyCultureAndRadiusMustBeANumber()
     {
         FormMain pForm = LoadWithBegEnd("11", null);
         string strFile = Path.GetTempFileName();
@@ -109,9 +109,21 @@ public class PathExportTests
         Assert.Equal(new[] { "11", "31", "Shortest", "2", "200", "200" }, pRows[1].Skip(1).Take(6).ToArray());
         Assert.Equal(new[] { "31.77", "31.77", "35.21", "35.21317" }, pRows[0].Skip(12).ToArray());
         Assert.Equal(new[] { "31.77", "31.7718", "35.21", "35.21" }, pRows[1].Skip(12).ToArray());
+        Example.InCommaCulture(() => pForm.ExportAllLotRoutes(strFile));
+        Assert.Equal(new[] { "31.77", "31.7718", "35.21", "35.21" }, ReadRows(strFile)[1].Skip(12).ToArray());
 
         pForm.pRadiusTextBox.Text = "far";
         Assert.Throws<Exception>(() => pForm.ExportAllLotRoutes(strFile));
+    }
+
+    [Fact]
+    public void LotsAroundAreTheNearest()
+    {
+        FormMain pForm = LoadWithBegEnd("32", null);
+
+        pForm.pGraph.pNodeBeg.FindLotsAround(1500, 1);
+
+        Assert.Equal(new[] { "31" }, pForm.pGraph.pNodeBeg.pListOfLotsAround.Select(n => n.NodeID));
     }
 
     [Fact]
@@ -131,7 +143,7 @@ public class PathExportTests
     }
 
     [Fact]
-    public void LinkVerticesGetHeadingsAndDistancesToEnd()
+    public void LinkVerticesGetHeadingsAndDistancesToEndAlsoWhereTheDecimalSeparatorIsAComma()
     {
         FormMain pForm = new FormMain();
         string strFile = Path.GetTempFileName();
@@ -148,5 +160,9 @@ public class PathExportTests
         Assert.InRange(double.Parse(pRows[1][9]), 99.8, 100.2);
         Assert.InRange(double.Parse(pRows[0][9]), 199.8, 200.2);
         Assert.InRange(double.Parse(pRows[0][9]) - double.Parse(pRows[1][9]), 99.9, 100.1);
+
+        string strComma = Path.GetTempFileName();
+        Example.InCommaCulture(() => pForm.ExportLinkVertices(Example.File("link_vertices.csv"), strComma));
+        Assert.Equal(File.ReadAllLines(strFile), File.ReadAllLines(strComma));
     }
 }

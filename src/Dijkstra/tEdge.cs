@@ -4,6 +4,7 @@ namespace Dijkstra
   using System.Drawing;
   using System.IO;
   using System;
+  using System.Globalization;
 
   // ----------------------------------------------------------------------
   public class tEdge
@@ -71,6 +72,7 @@ namespace Dijkstra
       LengthReserve = 0;
       CostReserve = 0;
       PPFreeReserve = 0;
+      PPReserve     = 0;
       
       bMultiPathEngaged = false;
       bSTmember         = false;
@@ -471,7 +473,7 @@ namespace Dijkstra
       if( this.Len < 1e-15 || pEdge.Len < 1e-15)
         return 0;
 
-      Angle = Math.Acos( vX * pEdge.vX + vY * pEdge.vY); 
+      Angle = Math.Acos( Math.Max( -1.0, Math.Min( 1.0, vX * pEdge.vX + vY * pEdge.vY))); 
 
       if( vX * pEdge.vY - vY * pEdge.vX > 0)
         Angle = -Angle;
@@ -491,6 +493,7 @@ namespace Dijkstra
       for( int i = 0;  i < pNodeEnd.pOutEdges.Count; i++)
       {
         Angle = GetAngle( pNodeEnd.pOutEdges[i]);
+        while( pListOfEdges.ContainsKey( Angle)) Angle += 1e-9;
 
         pListOfEdges.Add( Angle, pNodeEnd.pOutEdges[i]);
       }
@@ -568,10 +571,10 @@ namespace Dijkstra
         Along = GetAlongDistanceToNodeBeg( pPark.N, pPark.E);
 
         pTextWriter.WriteLine( ObjectID 
-                             + "," + COMMON.MyRound( pPark.N, 2) 
-                             + "," + COMMON.MyRound( pPark.E, 2) 
+                             + "," + COMMON.MyRound( pPark.N, 2).ToString( CultureInfo.InvariantCulture) 
+                             + "," + COMMON.MyRound( pPark.E, 2).ToString( CultureInfo.InvariantCulture) 
                              + "," + (pPark.GetParameter() == CONST.PARAM_GREEN ? "FREE" : "OCCUPIED")
-                             + "," + COMMON.MyRound( Along, 2)
+                             + "," + COMMON.MyRound( Along, 2).ToString( CultureInfo.InvariantCulture)
         );
       }
     }
