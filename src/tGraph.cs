@@ -1743,16 +1743,9 @@ public class tGraph
         int iEdge, iPlace;
 
         int Counter, Iterator;
-        int OccupiedMain = 0, OccupiedOther = 0;
 
-        foreach( tEdge edge in pEdges )
-            foreach( tPoint pPlace in edge.pListOfGameParking )
-                if( pPlace.GetParameter() == CONST.PARAM_RED )
-                {
-                    if( edge.StreetType == CONST.STREET_TYPE_MAIN_ROAD ) OccupiedMain++; else OccupiedOther++;
-                }
-        AmountToChangeForMainStreet     = Math.Min( AmountToChangeForMainStreet, OccupiedMain );
-        AmountToChangeForOtherStreet    = Math.Min( AmountToChangeForOtherStreet, OccupiedOther );
+        AmountToChangeForMainStreet     = Math.Min( AmountToChangeForMainStreet, GetAmountOfOccupiedPlaces( true ) );
+        AmountToChangeForOtherStreet    = Math.Min( AmountToChangeForOtherStreet, GetAmountOfOccupiedPlaces( false ) );
 
         if( AmountToChangeForMainStreet != 0 )
         {
@@ -1846,6 +1839,19 @@ public class tGraph
                 if( Iterator >= AmountToChangeForOtherStreet ) break;
             }
         }
+    }
+
+    public int GetAmountOfOccupiedPlaces( bool bMainRoad )
+    {
+        int Amount = 0;
+
+        foreach( tEdge edge in pEdges )
+            if( (edge.StreetType == CONST.STREET_TYPE_MAIN_ROAD) == bMainRoad )
+                foreach( tPoint pPlace in edge.pListOfGameParking )
+                    if( pPlace.GetParameter() == CONST.PARAM_RED )
+                        Amount++;
+
+        return Amount;
     }
 
     public int GetTotalAmountOfStreetParking()

@@ -400,20 +400,6 @@ namespace Dijkstra
         }
 
         // ----------------------------------------------------------------------
-        int GetAmountOfOccupiedPlaces(bool bMainRoad)
-        {
-            int Amount = 0;
-
-            foreach (tEdge pEdge in pGraph.pEdges)
-                if ((pEdge.StreetType == CONST.STREET_TYPE_MAIN_ROAD) == bMainRoad)
-                    foreach (tPoint pPlace in pEdge.pListOfGameParking)
-                        if (pPlace.GetParameter() == CONST.PARAM_RED)
-                            Amount++;
-
-            return Amount;
-        }
-
-        // ----------------------------------------------------------------------
         public void GameTick()
         {
             tParamPage pParamPage = pSetUpForm.pParamPage;
@@ -429,8 +415,8 @@ namespace Dijkstra
             }
 
             if (++GameTickCounter % GameTicksASecond == 0)
-                pGraph.ChangeStreetParking((int)(SetUpForm.PvacateValues[pParamPage.PvacateMainRoadIndex] * GetAmountOfOccupiedPlaces(true)),
-                                           (int)(SetUpForm.PvacateValues[pParamPage.PvacateOtherRoadIndex] * GetAmountOfOccupiedPlaces(false)));
+                pGraph.ChangeStreetParking((int)(SetUpForm.PvacateValues[pParamPage.PvacateMainRoadIndex] * pGraph.GetAmountOfOccupiedPlaces(true)),
+                                           (int)(SetUpForm.PvacateValues[pParamPage.PvacateOtherRoadIndex] * pGraph.GetAmountOfOccupiedPlaces(false)));
 
             pCar.SetScreenOriginByCurrentPositionAndOrientation(pScreenOrigin);
             UpdateView();
