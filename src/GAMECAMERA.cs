@@ -218,7 +218,7 @@ public class tCameraPosition
         return true;
     }
     //----------------------------------------------------------------------
-    public bool bGetHorizontalEllipseScreenCoordinates(tPoint pPointCenter, double Radius, ref System.Drawing.Rectangle Rect)
+    public bool bGetHorizontalEllipseScreenCoordinates(tPoint pPointCenter, double Radius, ref Rectangle Rect)
     {
         double xIm = 0, yIm = 0;
         double xIm0 = 0, yIm0 = 0;

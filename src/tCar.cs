@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 public class tCar
 {
-    Dijkstra.FormMain pFormMain = null;
+    FormMain pFormMain = null;
     tEdge pEdgeCurrent = null, pEdgeNext = null;
     double AlongCurrent = (double)0.0, AcrossCurrent = (double)0.0;
     tTripleAnglePoint pCarPositionCurrent = new tTripleAnglePoint();
@@ -20,7 +20,7 @@ public class tCar
     double VelocityMax;
     List<tEdge> pPathCruiseControl = new List<tEdge>();
 
-    public tCar(Dijkstra.FormMain _pFormMain)
+    public tCar(FormMain _pFormMain)
     {
         pFormMain = _pFormMain;
     }

@@ -162,7 +162,7 @@ class tDriver
         }
         else
         {
-            t1 = -N0 / (Velocity * System.Math.Sin(Alpha1)); t2 = -N0 / (Velocity * System.Math.Sin(Alpha2));
+            t1 = -N0 / (Velocity * Math.Sin(Alpha1)); t2 = -N0 / (Velocity * Math.Sin(Alpha2));
         }
 
         if (t1 > 0)
@@ -213,8 +213,8 @@ class tDriver
 
         bCollisionPrediction = pSectorCollisionInGeodetic.bWhetherAngleWithin(AlphaV);
 
-        double SinBetween = System.Math.Sqrt(1 - System.Math.Pow(LX * vX + LY * vY, 2));
-        TimeOfCollision = System.Math.Abs(N0 / (Velocity * SinBetween));
+        double SinBetween = Math.Sqrt(1 - Math.Pow(LX * vX + LY * vY, 2));
+        TimeOfCollision = Math.Abs(N0 / (Velocity * SinBetween));
 
         if ((bCollisionPrediction && (TimeOfCollision <= 1)))
             bCollisionEventHappened = true;
@@ -222,16 +222,16 @@ class tDriver
         return true;
     }
     /////////////////////////////////////////////////////////////////////////////
-    public double GetAngleOfThisDriver() { return System.Math.Atan2(vY, vX); }
+    public double GetAngleOfThisDriver() { return Math.Atan2(vY, vX); }
     /////////////////////////////////////////////////////////////////////////////
     private double GetAngleInGeodetic(double AngleInLocal)
     {
-        double ALL = System.Math.Atan2(LY, LX);
+        double ALL = Math.Atan2(LY, LX);
 
         double Al = AngleInLocal + ALL;
 
-        if (Al > System.Math.PI) Al -= 2 * System.Math.PI;
-        if (Al < -System.Math.PI) Al += 2 * System.Math.PI;
+        if (Al > Math.PI) Al -= 2 * Math.PI;
+        if (Al < -Math.PI) Al += 2 * Math.PI;
 
         return Al;
     }

@@ -38,7 +38,7 @@ public class tGraph
 
         int ProgressionCounter = 0;
 
-        Dijkstra.ProgresserForm pProgresserForm = new Dijkstra.ProgresserForm();
+        ProgresserForm pProgresserForm = new ProgresserForm();
         pProgresserForm.Visible = true;
         pProgresserForm.SetMaxPosition( pNodes.Count );
 
@@ -101,7 +101,7 @@ public class tGraph
         List<tNode>         pListOfNewNodes         = new List<tNode>();
         int i, ii, j;
 
-        Dijkstra.ProgresserForm pProgresserForm = new Dijkstra.ProgresserForm();
+        ProgresserForm pProgresserForm = new ProgresserForm();
         pProgresserForm.Visible = true;
 
         Reset();
@@ -740,7 +740,7 @@ public class tGraph
 
         int RouteID = 1;
 
-        Dijkstra.ProgresserForm pProgresserForm = new Dijkstra.ProgresserForm();
+        ProgresserForm pProgresserForm = new ProgresserForm();
         pProgresserForm.Visible = true;
 
 

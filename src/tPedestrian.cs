@@ -117,8 +117,8 @@ class tPedestrian
 
 		// The label shows TimeOfCollision scaled by 0.1 to one decimal, e.g. 37 shows as 3.7.
 		if (bCollisionPredictStatus)
-			using (System.Drawing.Font pFont = new System.Drawing.Font("Arial", 12, System.Drawing.FontStyle.Italic))
+			using (Font pFont = new Font("Arial", 12, FontStyle.Italic))
 			using (SolidBrush pBrush = new SolidBrush(clColor))
-				graph.DrawString(COMMON.MyRound(0.1 * TimeOfCollision, 1).ToString(), pFont, pBrush, new System.Drawing.Point(scX + 10, scY - 5));
+				graph.DrawString(COMMON.MyRound(0.1 * TimeOfCollision, 1).ToString(), pFont, pBrush, new Point(scX + 10, scY - 5));
 	}
 }

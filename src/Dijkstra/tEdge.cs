@@ -195,7 +195,7 @@ namespace Dijkstra
     {
       int BegX, BegY, EndX, EndY;
 
-      Dijkstra.FormMain pFormMain = null;
+      FormMain pFormMain = null;
 
       if( pNodeBeg == null || pNodeBeg.pMyGraph == null)
         return false;
@@ -219,7 +219,7 @@ namespace Dijkstra
     {
       int BegX, BegY, EndX, EndY;
 
-      Dijkstra.FormMain pFormMain = null;
+      FormMain pFormMain = null;
 
       if( pNodeBeg == null)
         return false;
@@ -274,7 +274,7 @@ namespace Dijkstra
     // ----------------------------------------------------------------------
     public void Draw( Graphics Gr, Color ColorToDraw, bool bIsItCurrentEdge = false)
     {
-      Dijkstra.FormMain pFormMain = pNodeBeg.pMyGraph.pFormMain;
+      FormMain pFormMain = pNodeBeg.pMyGraph.pFormMain;
 
       float wMean = (float)(0.5 * (pNodeBeg.w + pNodeEnd.w));
       float hMean = (float)(0.5 * (pNodeBeg.h + pNodeEnd.h));
@@ -382,7 +382,7 @@ namespace Dijkstra
     // ----------------------------------------------------------------------
     public void DrawAsArrowCurrent( Graphics Gr, Color clColor)
     {
-      Dijkstra.FormMain pFormMain = pNodeBeg.pMyGraph.pFormMain;
+      FormMain pFormMain = pNodeBeg.pMyGraph.pFormMain;
 
       double LeadInDist = 0.3;
 
@@ -405,7 +405,7 @@ namespace Dijkstra
     // ----------------------------------------------------------------------
     public void DrawAsArrowNext( Graphics Gr, Color clColor, bool bDrawEdgeName = false)
     {
-      Dijkstra.FormMain pFormMain = pNodeBeg.pMyGraph.pFormMain;
+      FormMain pFormMain = pNodeBeg.pMyGraph.pFormMain;
 
       double xb = pNodeBeg.Xgeo;
       double yb = pNodeBeg.Ygeo;
@@ -535,7 +535,7 @@ namespace Dijkstra
 
       double Xpark, Ypark;
       tPoint pPoint;
-      System.Random random = new Random( Guid.NewGuid().GetHashCode());
+      Random random = new Random( Guid.NewGuid().GetHashCode());
 
       pListOfGameParking.Clear();
       
@@ -582,7 +582,7 @@ namespace Dijkstra
     // ----------------------------------------------------------------------
     public void DrawGameParking( Graphics Gr, double Radius, out tPoint pPointPark,  out int AvailableOut, out int OccupiedOut, bool bDrawNextEdge = false, bool bDrawReadyToPark = false)
     {
-      Dijkstra.FormMain pFormMain = pNodeBeg.pMyGraph.pFormMain;
+      FormMain pFormMain = pNodeBeg.pMyGraph.pFormMain;
       tCar pCar = pFormMain.pCar;
 
       double Xc, Yc;
@@ -652,7 +652,7 @@ namespace Dijkstra
     // ----------------------------------------------------------------------
     public void DrawGameParkingAsGray( Graphics Gr, double Radius)
     {
-      Dijkstra.FormMain pFormMain = pNodeBeg.pMyGraph.pFormMain;
+      FormMain pFormMain = pNodeBeg.pMyGraph.pFormMain;
       tCar pCar = pFormMain.pCar;
 
       double Xc, Yc;
