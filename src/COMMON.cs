@@ -49,7 +49,7 @@ public class COMMON
 
         for (i = 0; i < pPath0.Count; i++)
         {
-            if ((object)pPath0[i] != (object)pPath1[i]) return false;
+            if (pPath0[i] != pPath1[i]) return false;
         }
 
         return true;
@@ -308,7 +308,7 @@ public class COMMON
             Syy += pYY[i] * pYY[i];
         }
 
-        Sn = (double)Amount;
+        Sn = Amount;
 
         det = Sxx * Sn - Sy * Sx;
         dA = Sxy * Sn - N * Sx;
@@ -319,7 +319,7 @@ public class COMMON
         A = dA / det;
         B = dB / det;
 
-        if ((SigmaT2 = (A * A * Sxx + Sn * B * B + Syy + 2 * A * B * Sx - 2 * A * Sxy - 2 * B * N) / ((double)Amount - 1)) > 0.0) Sigma0 = Math.Sqrt(SigmaT2);
+        if ((SigmaT2 = (A * A * Sxx + Sn * B * B + Syy + 2 * A * B * Sx - 2 * A * Sxy - 2 * B * N) / (Amount - 1)) > 0.0) Sigma0 = Math.Sqrt(SigmaT2);
         else
         {
             Sigma0 = 0;
@@ -327,7 +327,7 @@ public class COMMON
             {
                 Sigma0 = Sigma0 + Math.Pow(A * pXX[i] + B - pYY[i], 2);
             }
-            Sigma0 = Math.Sqrt(Sigma0 / ((double)Amount - 1));
+            Sigma0 = Math.Sqrt(Sigma0 / (Amount - 1));
         }
 
         return true;
@@ -377,7 +377,7 @@ public class COMMON
 
         pMatrix[2, 0] = sumX2;
         pMatrix[2, 1] = sumX;
-        pMatrix[2, 2] = (double)Amount;
+        pMatrix[2, 2] = Amount;
         pColumn[2] = sumY;
 
         if (!bLineSys(pMatrix, pColumn, pAnswer, 3)) return false;

@@ -6,7 +6,7 @@ public static class CONST
     //Используется при создании графа
     public static int PASSIVE = 0, FIRST_CLICK = 1, SECOND_CLICK = 2;   //Режимы графа
     public static int EMPTY = -99999;   //Пустой элемент
-    public static double UNDEFINED = (double)9.99e99;
+    public static double UNDEFINED = 9.99e99;
     public static int ORIGIN_NODE = 0, COMMON_NODE = 1, DESTINATION_NODE = 2;   //Роли узла     
     public static int LENGTH_CRITERIA = 0, COST_CRITERIA = 1;   //Критерии для поиска пути (по длине, по стоиомости)
     public static int CONTINUE = 0, FINISH = 1, BLIND_ALLEY = 2;   //Ситуация при прогоне по списку смежных вершин

@@ -8,15 +8,15 @@ public class tCar
 {
     FormMain pFormMain = null;
     tEdge pEdgeCurrent = null, pEdgeNext = null;
-    double AlongCurrent = (double)0.0, AcrossCurrent = (double)0.0;
+    double AlongCurrent = 0.0, AcrossCurrent = 0.0;
     tTripleAnglePoint pCarPositionCurrent = new tTripleAnglePoint();
     int StepMode = CONST.MODE_ROTATE;
-    double Velocity = (double)0.0;
-    double Massa = (double)1000.0;
+    double Velocity = 0.0;
+    double Massa = 1000.0;
     double GameTick = 0.04;
-    double InFactor = (double)0.1;
-    public double Feng = (double)3000.0;
-    public double BreakAcceleration = (double)10.0, PositiveAcceleration = (double)10.0;
+    double InFactor = 0.1;
+    public double Feng = 3000.0;
+    public double BreakAcceleration = 10.0, PositiveAcceleration = 10.0;
     double VelocityMax;
     List<tEdge> pPathCruiseControl = new List<tEdge>();
 
@@ -78,12 +78,12 @@ public class tCar
     {
         double _x, _y;
         pEdgeCurrent.FromEdgeLocalToGeodetic(AlongCurrent, AcrossCurrent, out _x, out _y);
-        pCarPositionCurrent.SetOrigin(_x, _y, (double)0.0);
+        pCarPositionCurrent.SetOrigin(_x, _y, 0.0);
         pCarPositionCurrent.CloneTo(pScreenOrigin);
     }
     public void SetPosition(double Xgeo, double Ygeo)
     {
-        pCarPositionCurrent.SetOrigin(Xgeo, Ygeo, (double)0.0);
+        pCarPositionCurrent.SetOrigin(Xgeo, Ygeo, 0.0);
     }
     public void SetNewEdgeCurrent(tEdge _pEdgeCurrent, bool bMakeNewLots = true)
     {
@@ -91,12 +91,12 @@ public class tCar
         tEdge pEdgePrev = pEdgeCurrent;
 
         pEdgeCurrent = _pEdgeCurrent;
-        SetPosition((double)0.5 * (pEdgeCurrent.pNodeBeg.Xgeo + pEdgeCurrent.pNodeEnd.Xgeo),
-                        (double)0.5 * (pEdgeCurrent.pNodeBeg.Ygeo + pEdgeCurrent.pNodeEnd.Ygeo));
+        SetPosition(0.5 * (pEdgeCurrent.pNodeBeg.Xgeo + pEdgeCurrent.pNodeEnd.Xgeo),
+                        0.5 * (pEdgeCurrent.pNodeBeg.Ygeo + pEdgeCurrent.pNodeEnd.Ygeo));
         if (pEdgeCurrent.bIsItTwoWayEdge())
-        { AcrossCurrent = (double)1.5; }
+        { AcrossCurrent = 1.5; }
         else
-        { AcrossCurrent = (double)0.0; }
+        { AcrossCurrent = 0.0; }
 
         if (pEdgeCurrent.pNodeEnd.pOutEdges.Count > 0)
         {
@@ -110,12 +110,12 @@ public class tCar
             }
             else
                 pEdgeNext = pEdgeCurrent.GetNextPrefferablyStraight();
-            pEdgeNext.FromEdgeLocalToGeodetic((double)0.0, (double)0.0, out x, out y);
+            pEdgeNext.FromEdgeLocalToGeodetic(0.0, 0.0, out x, out y);
         }
         else
         { pEdgeNext = null; }
 
-        AlongCurrent = (double)0.0;
+        AlongCurrent = 0.0;
         StepMode = CONST.MODE_ROTATE;
         if (pEdgePrev != null && pEdgePrev.pNodeBeg == pEdgeCurrent.pNodeEnd && pEdgePrev.pNodeEnd == pEdgeCurrent.pNodeBeg)
             pCarPositionCurrent.RotateAround_oz(-0.02);
@@ -239,14 +239,14 @@ public class tCar
         double x, y;
         pEdgeCurrent.FromEdgeLocalToGeodetic(AlongCurrent, AcrossCurrent, out x, out y);
         pCarPositionCurrent.SetParameters(CONST.RIGHT, CONST.RIGHT,
-            x, y, (double)0.0, pEdgeCurrent.pX, pEdgeCurrent.pY, (double)0.0,
-            pEdgeCurrent.vX, pEdgeCurrent.vY, (double)0.0, (double)0.0, (double)0.0, (double)1.0);
+            x, y, 0.0, pEdgeCurrent.pX, pEdgeCurrent.pY, 0.0,
+            pEdgeCurrent.vX, pEdgeCurrent.vY, 0.0, 0.0, 0.0, 1.0);
     }
     public void SetVelocityMax(double _VelocityMax)
     {
         VelocityMax = _VelocityMax;
         InFactor = Math.Exp(-(Feng * GameTick / (VelocityMax * Massa)));
-        Velocity = (double)0.5 * VelocityMax;
+        Velocity = 0.5 * VelocityMax;
     }
     public void Accelerate()
     {
@@ -255,15 +255,15 @@ public class tCar
     }
     public void Break()
     {
-        if ((Velocity = Velocity - BreakAcceleration * GameTick) < (double)0.0)
-            Velocity = (double)0.0;
+        if ((Velocity = Velocity - BreakAcceleration * GameTick) < 0.0)
+            Velocity = 0.0;
     }
     public void ActivateCruiseControl()
     {
         tEdge pEdgeByCruiseControl;
         pPathCruiseControl.Clear();
         pFormMain.pGraph.FindPath(pEdgeCurrent.pNodeEnd,
-                        pFormMain.pSetUpForm.pDestinationGameEdge.pNodeBeg, CONST.LENGTH_CRITERIA, (double)1e10, pPathCruiseControl);
+                        pFormMain.pSetUpForm.pDestinationGameEdge.pNodeBeg, CONST.LENGTH_CRITERIA, 1e10, pPathCruiseControl);
         if ((pEdgeByCruiseControl = GetNextEdgeByCruiseControl()) == null)
             DesactivateCruiseControl();
         else

@@ -34,10 +34,10 @@ public class tEdgeSeptember
         double LAT, LON, HEADING, DISTTOEND;
         for (int i = 0; i < pListOfVertices.Count; i++)
         {
-            LAT = COMMON.MyRound((double)180.0 / Math.PI * pListOfVertices[i].Lat, 6);
-            LON = COMMON.MyRound((double)180.0 / Math.PI * pListOfVertices[i].Lon, 6);
+            LAT = COMMON.MyRound(180.0 / Math.PI * pListOfVertices[i].Lat, 6);
+            LON = COMMON.MyRound(180.0 / Math.PI * pListOfVertices[i].Lon, 6);
             if (pListOfVertices[i].Heading != -1)
-                HEADING = COMMON.MyRound(pListOfVertices[i].Heading * (double)180.0 / Math.PI, 6);
+                HEADING = COMMON.MyRound(pListOfVertices[i].Heading * 180.0 / Math.PI, 6);
             else
                 HEADING = -1;
             DISTTOEND = COMMON.MyRound(pListOfVertices[i].DistToEnd, 1);

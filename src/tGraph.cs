@@ -208,7 +208,7 @@ public class tGraph
 
         for( int i=0; i<pNodes.Count; i++ )
         {
-            Dist = Math.Pow( (double )(pNodes[i].w - w), 2 ) + Math.Pow( (double)(pNodes[i].h - h), 2 );
+            Dist = Math.Pow( pNodes[i].w - w, 2 ) + Math.Pow( pNodes[i].h - h, 2 );
 
             if( DistMin == CONST.EMPTY || Dist < DistMin )
             {

@@ -14,16 +14,16 @@ public class tPoint
 
     public tPoint()
     {
-        N = (float)0.0;
-        E = (float)0.0;
-        A = (float)0.0;
-        Intensity = (float)0.0;
-        R = (byte)0;
-        G = (byte)0;
-        B = (byte)0;
-        Brightness = (byte)0;
-        PassNumber = (byte)0;
-        Code = (byte)0;
+        N = 0.0f;
+        E = 0.0f;
+        A = 0.0f;
+        Intensity = 0.0f;
+        R = 0;
+        G = 0;
+        B = 0;
+        Brightness = 0;
+        PassNumber = 0;
+        Code = 0;
         Time = 0.0f;
     }
     public tPoint(double _N, double _E, double _A, double _Intensity)
@@ -36,8 +36,8 @@ public class tPoint
         G = 255;
         B = 255;
         Brightness = 255;
-        PassNumber = (byte)0;
-        Code = (byte)0;
+        PassNumber = 0;
+        Code = 0;
         Time = 0.0f;
     }
     public tPoint(double _N, double _E, double _A=0.0)
@@ -45,12 +45,12 @@ public class tPoint
         N = (float)_N;
         E = (float)_E;
         A = (float)_A;
-        Intensity=(float)0.0;
+        Intensity=0.0f;
         R = 255;
         G = 255;
         B = 255;
         Brightness = 255;
-        Code = (byte)0;
+        Code = 0;
         Time = 0.0f;
     }
     ~tPoint()
@@ -62,7 +62,7 @@ public class tPoint
         E = (float)_E;
         A = (float)_A;
     }
-    public void SetColor(byte _R, byte _G, byte _B, byte _Brightness = (byte)0)
+    public void SetColor(byte _R, byte _G, byte _B, byte _Brightness = 0)
     {
         R = _R;
         G = _G;
@@ -144,6 +144,6 @@ public class tPoint
     }
     public int GetNumberOfGroup()
     {
-        return (int)Brightness;
+        return Brightness;
     }
 }

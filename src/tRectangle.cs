@@ -4,10 +4,10 @@ using System.Linq;
 
 public class tRectangle
 {
-    double Xcor = (double)0.0, Ycor = (double)0.0,
-        xS1 = (double)1.0, yS1 = (double)0.0, xS2 = (double)0.0, yS2 = (double)1.0;
-    double Len1 = (double)1.0, Len2 = (double)1.0;
-    public double Xmin = (double)0.0, Xmax = (double)0.0, Ymin = (double)0.0, Ymax = (double)0.0;
+    double Xcor = 0.0, Ycor = 0.0,
+        xS1 = 1.0, yS1 = 0.0, xS2 = 0.0, yS2 = 1.0;
+    double Len1 = 1.0, Len2 = 1.0;
+    public double Xmin = 0.0, Xmax = 0.0, Ymin = 0.0, Ymax = 0.0;
     List<tPoint> pCharacterPoints = new List<tPoint>();
     
 

@@ -782,7 +782,7 @@ public class tTripleAnglePoint
 	{ 
 		tPoint Point_xyz =  new tPoint(); 
 		From_XYZToxyz(PointXYZ,Point_xyz);
-		return Math.Sqrt((double)(Point_xyz.N*Point_xyz.N+Point_xyz.E*Point_xyz.E));
+		return Math.Sqrt(Point_xyz.N*Point_xyz.N+Point_xyz.E*Point_xyz.E);
 	}
 
 	/// <summary>
