@@ -119,16 +119,13 @@ public class COMMON
     {
         double d, max;
         int c, c1, c2;
-        Boolean IsSolved = false;
 
         double[,] Cops = new double[N, N];
         double[] pCdlina0 = new double[N];
-        double[] pCdlina0copy = new double[N];
 
         // copi
         for (c = 0; c < N; c++)
         {
-            pCdlina0copy[c] = pBB[c];
             pCdlina0[c] = pBB[c];
             for (c1 = 0; c1 < N; c1++) Cops[c, c1] = ppAA[c, c1];
         }
@@ -221,9 +218,8 @@ public class COMMON
 
         // perestanovka
         for (c = 0; c <= N - 1; c++) pDD[pTranspositionVector[c]] = pCdlina0[c];
-        IsSolved = true;
 
-        return IsSolved;
+        return true;
     }
 
 
@@ -362,7 +358,6 @@ public class COMMON
         double[] pColumn = new double[3];
         double[] pAnswer = new double[3];
         double Divergency = 0;
-        bool IsPathOk = false;
         double[] pOwnFactors = new double[3];
 
         pMatrix[0, 0] = sumX4;
@@ -409,8 +404,7 @@ public class COMMON
             pB[2 * k + 1] = bRes - PowerOdVectorA * pOwnVectors[k, 1];
             pC[2 * k + 1] = cRes - PowerOdVectorA * pOwnVectors[k, 2];
         }
-        IsPathOk = true;
-        return IsPathOk;
+        return true;
     }
 
     static public Boolean bOwnVectorsByJacobi(double[,] ppMatrix, double[,] ppOwnVectors, double[] pOwnFactors, int N)

@@ -190,8 +190,7 @@ public class tCameraPosition
         double xIm = 0.0, yIm = 0.0, Range = 0.0;
         double dirX = tapOrigin.Get_zX();
         double dirY = tapOrigin.Get_zY();
-        tPoint This = new tPoint();
-        This = tapOrigin.GetOriginPoint();
+        tPoint This = tapOrigin.GetOriginPoint();
         // The horizon row is the image row of a point 100000 units along the horizontal part of
         // the camera z axis, at camera height. That direction is not normalised, so the distance
         // scales with it. With no horizontal part, the point is the camera origin itself at depth

@@ -101,8 +101,6 @@ public class tSectorAngle2PI
             return pSectorAngleMerged;
         }
 
-        if (bWhetherAngleWithin(pSectorAngleAnother.AngleOfSectorStart)) Angle0 = AngleOfSectorStart; else Angle0 = pSectorAngleAnother.AngleOfSectorStart;
-
         // On partial overlap, the union runs from whichever start lies inside the other sector to
         // that other sector's end, and SetByStartAndEnd handles a crossing of the wrap point.
         if (bWhetherAngleWithin(pSectorAngleAnother.AngleOfSectorStart))

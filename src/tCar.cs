@@ -87,7 +87,6 @@ public class tCar
     }
     public void SetNewEdgeCurrent(tEdge _pEdgeCurrent, bool bMakeNewLots = true)
     {
-        double x, y;
         tEdge pEdgePrev = pEdgeCurrent;
 
         pEdgeCurrent = _pEdgeCurrent;
@@ -110,7 +109,6 @@ public class tCar
             }
             else
                 pEdgeNext = pEdgeCurrent.GetNextPrefferablyStraight();
-            pEdgeNext.FromEdgeLocalToGeodetic(0.0, 0.0, out x, out y);
         }
         else
         { pEdgeNext = null; }

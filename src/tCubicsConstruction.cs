@@ -20,7 +20,6 @@ public class tCubicsConstruction
         Jmax = (int)((Ymax - Ymin) / CubicSize) + 1;
         if (Imax < 1) Imax = 1;
         if (Jmax < 1) Jmax = 1;
-        pCubics = null;
         pCubics = new tCubic[Imax, Jmax];
 
         for (int i = 0; i < Imax; i++)

@@ -56,7 +56,6 @@ public class tGraph
             pNodes.Remove( pNodeMinimum );
         }
 
-        pNodes = null;
         pNodes = pNodesTemp;
 
         pProgresserForm.Dispose();
@@ -182,7 +181,6 @@ public class tGraph
 	    }
 
         pNodes.Remove( pNodeToDelete );
-        pNodeToDelete = null;
     }
 
     public void DeleteEdge( tEdge pEdgeToDelete )
@@ -191,7 +189,6 @@ public class tGraph
             pNodes[i].RemoveEdgeFromList( pEdgeToDelete );
 
         pEdges.Remove( pEdgeToDelete );
-        pEdgeToDelete = null;
     }
 
     public tNode GetNearestNode( int w, int h, out double DistMinOut )
@@ -1056,12 +1053,8 @@ public class tGraph
     {
         string strCSVLine;
 
-        List<string> strArrayOfStrings      = new List<string>();
-
         tNode pNodeBeg                      = null;
         tNode pNodeEnd                      = null;
-
-        int AmountOfEdges                   = 0;
 
         int Column_LINKID                   = CONST.EMPTY;
         int Column_FNODE                    = CONST.EMPTY;
@@ -1198,8 +1191,6 @@ public class tGraph
             pEdge.StreetType = StreetType;
 
             pCubicConstruction.AddEdge( pEdge );
-
-            AmountOfEdges++;
         }
 
         CalculateAmountsOfStreetParkingsForAllGraph();
@@ -1217,8 +1208,6 @@ public class tGraph
         int Column_Description      = CONST.EMPTY;
         int Column_Price            = CONST.EMPTY;
         int Column_Capacity         = CONST.EMPTY;
-
-        double Lat;
 
         double Price;
 
@@ -1631,8 +1620,6 @@ public class tGraph
 
     public void MakeStreetParkingsForAllGraph( double OcupiedParkingProbabilityMainRoad, double OcupiedParkingProbabilityOtherRoad )
     {
-        Random pRandomStreetType = new Random( Guid.NewGuid().GetHashCode() );
-
         for( int i=0; i<pEdges.Count; i++ )
             if( pEdges[i].StreetType == CONST.STREET_TYPE_MAIN_ROAD ) pEdges[i].MakeListOfGameParking( OcupiedParkingProbabilityMainRoad );
             else pEdges[i].MakeListOfGameParking( OcupiedParkingProbabilityOtherRoad );
@@ -1661,7 +1648,6 @@ public class tGraph
         string LinkID, Status;
 
         tEdge pEdge;
-        int ProgressCounterN        = CONST.EMPTY;
 
         tPoint pPointParkingPlace;
 

@@ -116,7 +116,7 @@ public class tTripleAnglePoint
 	public void SetOrigin(tPoint Origin) { Xor = Origin.N; Yor = Origin.E; Zor = Origin.A; }
 	public void SetOrigin(double _Xor, double _Yor, double _Zor) { Xor = _Xor; Yor = _Yor; Zor = _Zor; }
 
-	public tPoint GetOriginPoint(){ tPoint Point = new tPoint(Xor,Yor,Zor); return Point; }
+	public tPoint GetOriginPoint(){ return new tPoint(Xor,Yor,Zor); }
 
 	/// <summary>
 	/// Compares zZ with 1 exactly, so it holds for a frame built with zero pitch and roll or after
@@ -769,8 +769,7 @@ public class tTripleAnglePoint
 	public void MovingOriginAlongMoving(double xMove, double yMove, double zMove) 
 	{ 
 		tPoint PointXYZ = new tPoint();
-		tPoint PointMove;
-		From_xyzToXYZ(PointMove = new tPoint(xMove, yMove, zMove), PointXYZ);
+		From_xyzToXYZ(new tPoint(xMove, yMove, zMove), PointXYZ);
 		Xor = PointXYZ.N; Yor = PointXYZ.E; Zor = PointXYZ.A;
 	}
 

@@ -276,9 +276,6 @@ namespace Dijkstra
     {
       FormMain pFormMain = pNodeBeg.pMyGraph.pFormMain;
 
-      float wMean = (float)(0.5 * (pNodeBeg.w + pNodeEnd.w));
-      float hMean = (float)(0.5 * (pNodeBeg.h + pNodeEnd.h));
-
       double Xc, Yc;
       double Xl, Yl;
       double Xr, Yr;
@@ -294,12 +291,6 @@ namespace Dijkstra
       Point [] pPoint_ = new Point[4];
 
       Pen pen = new Pen( (bSTmember == true && GetMyGraph().bSTmade == true) ? Color.LightBlue : ColorToDraw, (bSTmember == true && GetMyGraph().bSTmade == true) ? 3 : 1);
-      Font font = new Font( "Arial", 10);
-
-      SolidBrush sb = new SolidBrush( Color.Blue);
-
-      tPoint pPointBeg = new tPoint();
-      tPoint pPointMid = new tPoint();
       tPoint pPointEnd = new tPoint();
       tPoint pPointArrow = new tPoint();
 
@@ -588,7 +579,6 @@ namespace Dijkstra
       double Xc, Yc;
       Rectangle rect = new Rectangle();
       Color color;
-      double CarSizeForScale = 1; // Metrs
 
       double Nx, Ey, Alf, Dist;
 
@@ -598,8 +588,6 @@ namespace Dijkstra
       OccupiedOut  = 0;
 
       pCar.GetXY( out Xc, out Yc);
-
-      int PixelSize = (int) (CarSizeForScale / pFormMain.ScaleView);
 
       pPointPark = null;
 
@@ -659,19 +647,15 @@ namespace Dijkstra
 
       Rectangle rect = new Rectangle();
       Color color;
-      double CarSizeForScale = 1; // Metrs
 
       pCar.GetXY( out Xc, out Yc);
 
-      double Nx, Ey, Alf;
-
-      int PixelSize = (int) (CarSizeForScale / pFormMain.ScaleView);
+      double Nx, Ey;
 
       for (int I = 0; I < pListOfGameParking.Count; I++)
       {
         Nx = pListOfGameParking[I].N;
         Ey = pListOfGameParking[I].E;
-        Alf = vX * (Nx - pNodeBeg.Xgeo) + vY * (Ey - pNodeBeg.Ygeo);
 
         if( Math.Sqrt( Math.Pow( Xc - Nx, 2) + Math.Pow( Yc - Ey, 2)) > Radius)
           continue;
