@@ -289,7 +289,7 @@ public class tCar
     }
     public bool bCruiseControlOn
     {
-        get { return (pPathCruiseControl.Count == 0) ? false : true; }
+        get { return pPathCruiseControl.Count != 0; }
     }
     public double GetSpeed()
     { return Velocity; }

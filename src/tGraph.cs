@@ -1155,8 +1155,8 @@ public class tGraph
             PPFree      = Convert.ToDouble( strArray[Column_PPFree] );
             PP          = Convert.ToDouble( strArray[Column_PP] );
 
-            bLpermit    = Convert.ToInt32( strArray[Column_LPermit] ) == 1 ? true : false;
-            bRpermit    = Convert.ToInt32( strArray[Column_RPermit] ) == 1 ? true : false;
+            bLpermit    = Convert.ToInt32( strArray[Column_LPermit] ) == 1;
+            bRpermit    = Convert.ToInt32( strArray[Column_RPermit] ) == 1;
 
             if( strArray[Column_StreetType] == "Main_Road" ) StreetType = CONST.STREET_TYPE_MAIN_ROAD;
             else if( strArray[Column_StreetType] == "Secondary_Road" ) StreetType = CONST.STREET_TYPE_SECONDARY_ROAD;

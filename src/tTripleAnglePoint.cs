@@ -122,7 +122,7 @@ public class tTripleAnglePoint
 	/// Compares zZ with 1 exactly, so it holds for a frame built with zero pitch and roll or after
 	/// a reset, and any rounding left in zZ by rotations makes it false.
 	/// </summary>
-	public bool bWhetherNotTilted(){ return (zZ == 1)?true:false; }
+	public bool bWhetherNotTilted(){ return zZ == 1; }
 	
 	/// <summary>
 	/// With zero angles, AnglesToMatrix yields the identity axes even under the RIGHT/RIGHT sign
