@@ -397,24 +397,24 @@ public class tNode
         double Angle;
 
         //------------------------------------
-        int OptimalIDX = CONST.EMPTY;
         int CheapestIDX = CONST.EMPTY;
+        int ClosestIDX = CONST.EMPTY;
         double MinimalLength = CONST.EMPTY;
         double MinimalCost = CONST.EMPTY;
-        string LotID;
-        string OriginID;
-        string Length;
+        string RouteID;
+        string LotNodeID;
+        string NNodes;
         string Node;
         string Number;
-        string Cost;
+        string Length;
         string AccumCost;
         string AccumPP;
         string AccumPPFree;
         string OriginStrRoute = NodeID;
         string OriginStrLot = NodeID;
         string OptimalStrLOT = "Optimal";
-        string LATLons;
-        string DistanceLot;
+        string LinkID;
+        string AngleStr;
 
         FindLotsAround(Radius, MaxAmountOfLots);
 
@@ -478,9 +478,9 @@ public class tNode
                     pCurrentPath = pMyGraph.pListOfPathes[p];
                     COMMON.RecalculatePath(pCurrentPath);
 
-                    LotID = (JustNodeNumber++).ToString();
-                    OriginID = pCurrentNode.NodeID;
-                    Length = pCurrentPath.Count.ToString();
+                    RouteID = (JustNodeNumber++).ToString();
+                    LotNodeID = pCurrentNode.NodeID;
+                    NNodes = pCurrentPath.Count.ToString();
 
                     for (int j = pCurrentPath.Count - 1, z = 1; j >= 0; j--, z++)
                        {
@@ -491,25 +491,25 @@ public class tNode
                             Angle = pCurrentPath[j].GetAngle(pCurrentPath[j - 1]);
                         else
                             Angle = 0;
-                        DistanceLot = COMMON.MyRound(Angle * 180 / Math.PI, 1).ToString(CultureInfo.InvariantCulture);
-                        Cost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumLength, 2).ToString(CultureInfo.InvariantCulture);
+                        AngleStr = COMMON.MyRound(Angle * 180 / Math.PI, 1).ToString(CultureInfo.InvariantCulture);
+                        Length = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumLength, 2).ToString(CultureInfo.InvariantCulture);
                         AccumCost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumCost, 2).ToString(CultureInfo.InvariantCulture);
                         AccumPP = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPP, 2).ToString(CultureInfo.InvariantCulture);
                         AccumPPFree = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPPFree, 2).ToString(CultureInfo.InvariantCulture);
 
-                        LATLons = pCurrentPath[j].ObjectID;
+                        LinkID = pCurrentPath[j].ObjectID;
                         pStreamWriter.WriteLine(
                             OriginStrRoute + "," +
                             OriginStrLot + "," +
                             OptimalStrLOT + "," +
-                            LotID + "," +
-                            OriginID + "," +
-                            Length + "," +
+                            RouteID + "," +
+                            LotNodeID + "," +
+                            NNodes + "," +
                             Number + "," +
                             Node + "," +
-                            LATLons + "," +
-                            DistanceLot + "," +
-                            Cost + "," +
+                            LinkID + "," +
+                            AngleStr + "," +
+                            Length + "," +
                             AccumCost + "," +
                             AccumPP + "," +
                             AccumPPFree
@@ -521,104 +521,24 @@ public class tNode
             else
            {
                 pCurrentPath = pMyGraph.pListOfPathes[pMyGraph.IndexOfBestPath];
-                double Length3 = COMMON.GetTotalLengthForPath(pCurrentPath);
-                double cost3 = pNodesTerminalsOfPathes[i].PriceOfLot;
-                if ((MinimalLength == CONST.EMPTY) || (Length3 < MinimalLength))
+                double LengthOfPath = COMMON.GetTotalLengthForPath(pCurrentPath);
+                double CostOfLot = pNodesTerminalsOfPathes[i].PriceOfLot;
+                if ((MinimalLength == CONST.EMPTY) || (LengthOfPath < MinimalLength))
                    {
-                    MinimalLength = Length3;
-                    CheapestIDX = i;
+                    MinimalLength = LengthOfPath;
+                    ClosestIDX = i;
                    }
 
-                if ((MinimalCost == CONST.EMPTY) || (cost3 < MinimalCost))
+                if ((MinimalCost == CONST.EMPTY) || (CostOfLot < MinimalCost))
                    {
-                    MinimalCost = cost3;
-                    OptimalIDX = i;
+                    MinimalCost = CostOfLot;
+                    CheapestIDX = i;
                    }
             }
            }
 
-        if (bOnlyBestPath && (OptimalIDX != CONST.EMPTY))
-           {
-            pCurrentNode = pNodesTerminalsOfPathes[OptimalIDX];
-            pMyGraph.pListOfPathes.Clear();
-            for (int j = 0; j < AmountOfIteration; j++)
-               {
-                pCurrentPath = new List<tEdge>();
-                pMyGraph.FindPath(this, pCurrentNode, CriteriaIndex, 1E5, pCurrentPath);
-                if (pCurrentPath.Count == 0)
-                    break;
-
-                //Checking for duplicates, just for sure
-                bDuplicate = false;
-                for (int L = 0; L < pMyGraph.pListOfPathes.Count; L++)
-                   {
-                    pPathJustForReference = pMyGraph.pListOfPathes[L];
-                    if (COMMON.bIsTwoPathesEqual(pCurrentPath, pPathJustForReference))
-                       {
-                        bDuplicate = true;
-                        break;
-                       }
-                   }
-                if (!bDuplicate)
-                    pMyGraph.pListOfPathes.Add(pCurrentPath);
-
-                pEdge = pMyGraph.GetEdgeOfPathWithMinimumPPFree(pCurrentPath);
-                pEdge.Cost *= 2;
-               }
-
-
-            pMyGraph.RestoreFromReserveCopy();
-            Min = pMyGraph.GetMinimumCostOfListOfPathes(out Idx);
-            CurrentPathCost = Min * CostTreshFactor;
-
-            pMyGraph.ExcludePathesWithCostMoreThan(CurrentPathCost);
-            pMyGraph.GetMaximumPPFreeOfListOfPathes(out Idx);
-            pMyGraph.IndexOfBestPath = Idx;
-
-            pCurrentPath = pMyGraph.pListOfPathes[pMyGraph.IndexOfBestPath];
-                    COMMON.RecalculatePath(pCurrentPath);
-
-                    LotID = (JustNodeNumber++).ToString();
-                    OriginID = pCurrentNode.NodeID;
-                    Length = pCurrentPath.Count.ToString();
-
-                    for (int j = pCurrentPath.Count - 1, z = 1; j >= 0; j--, z++)
-                       {
-                        Node = pCurrentPath[j].pNodeEnd.NodeID;
-                        Number = z.ToString();
-
-                        if (j != 0)
-                            Angle = pCurrentPath[j].GetAngle(pCurrentPath[j - 1]);
-                        else
-                            Angle = 0;
-                        DistanceLot = COMMON.MyRound(Angle * 180 / Math.PI, 1).ToString(CultureInfo.InvariantCulture);
-
-                        Cost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumLength, 2).ToString(CultureInfo.InvariantCulture);
-                        AccumCost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumCost, 2).ToString(CultureInfo.InvariantCulture);
-                        AccumPP = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPP, 2).ToString(CultureInfo.InvariantCulture);
-                        AccumPPFree = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPPFree, 2).ToString(CultureInfo.InvariantCulture);
-
-                        LATLons = pCurrentPath[j].ObjectID;
-                        pStreamWriter.WriteLine(
-                            OriginStrRoute + "," +
-                            OriginStrLot + "," +
-                            "Cheapest" + "," +
-                            LotID + "," +
-                            OriginID + "," +
-                            Length + "," +
-                            Number + "," +
-                            Node + "," +
-                            LATLons + "," +
-                            DistanceLot + "," +
-                            Cost + "," +
-                            AccumCost + "," +
-                            AccumPP + "," +
-                            AccumPPFree
-                            );
-                       }
-           }
         if (bOnlyBestPath && (CheapestIDX != CONST.EMPTY))
-           {//Here "Closest" means the closest path!
+           {
             pCurrentNode = pNodesTerminalsOfPathes[CheapestIDX];
             pMyGraph.pListOfPathes.Clear();
             for (int j = 0; j < AmountOfIteration; j++)
@@ -658,9 +578,9 @@ public class tNode
             pCurrentPath = pMyGraph.pListOfPathes[pMyGraph.IndexOfBestPath];
                     COMMON.RecalculatePath(pCurrentPath);
 
-                    LotID = (JustNodeNumber++).ToString();
-                    OriginID = pCurrentNode.NodeID;
-                    Length = pCurrentPath.Count.ToString();
+                    RouteID = (JustNodeNumber++).ToString();
+                    LotNodeID = pCurrentNode.NodeID;
+                    NNodes = pCurrentPath.Count.ToString();
 
                     for (int j = pCurrentPath.Count - 1, z = 1; j >= 0; j--, z++)
                        {
@@ -671,26 +591,106 @@ public class tNode
                             Angle = pCurrentPath[j].GetAngle(pCurrentPath[j - 1]);
                         else
                             Angle = 0;
-                        DistanceLot = COMMON.MyRound(Angle * 180 / Math.PI, 1).ToString(CultureInfo.InvariantCulture);
+                        AngleStr = COMMON.MyRound(Angle * 180 / Math.PI, 1).ToString(CultureInfo.InvariantCulture);
 
-                        Cost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumLength, 2).ToString(CultureInfo.InvariantCulture);
+                        Length = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumLength, 2).ToString(CultureInfo.InvariantCulture);
                         AccumCost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumCost, 2).ToString(CultureInfo.InvariantCulture);
                         AccumPP = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPP, 2).ToString(CultureInfo.InvariantCulture);
                         AccumPPFree = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPPFree, 2).ToString(CultureInfo.InvariantCulture);
 
-                        LATLons = pCurrentPath[j].ObjectID;
+                        LinkID = pCurrentPath[j].ObjectID;
+                        pStreamWriter.WriteLine(
+                            OriginStrRoute + "," +
+                            OriginStrLot + "," +
+                            "Cheapest" + "," +
+                            RouteID + "," +
+                            LotNodeID + "," +
+                            NNodes + "," +
+                            Number + "," +
+                            Node + "," +
+                            LinkID + "," +
+                            AngleStr + "," +
+                            Length + "," +
+                            AccumCost + "," +
+                            AccumPP + "," +
+                            AccumPPFree
+                            );
+                       }
+           }
+        if (bOnlyBestPath && (ClosestIDX != CONST.EMPTY))
+           {//Here "Closest" means the closest path!
+            pCurrentNode = pNodesTerminalsOfPathes[ClosestIDX];
+            pMyGraph.pListOfPathes.Clear();
+            for (int j = 0; j < AmountOfIteration; j++)
+               {
+                pCurrentPath = new List<tEdge>();
+                pMyGraph.FindPath(this, pCurrentNode, CriteriaIndex, 1E5, pCurrentPath);
+                if (pCurrentPath.Count == 0)
+                    break;
+
+                //Checking for duplicates, just for sure
+                bDuplicate = false;
+                for (int L = 0; L < pMyGraph.pListOfPathes.Count; L++)
+                   {
+                    pPathJustForReference = pMyGraph.pListOfPathes[L];
+                    if (COMMON.bIsTwoPathesEqual(pCurrentPath, pPathJustForReference))
+                       {
+                        bDuplicate = true;
+                        break;
+                       }
+                   }
+                if (!bDuplicate)
+                    pMyGraph.pListOfPathes.Add(pCurrentPath);
+
+                pEdge = pMyGraph.GetEdgeOfPathWithMinimumPPFree(pCurrentPath);
+                pEdge.Cost *= 2;
+               }
+
+
+            pMyGraph.RestoreFromReserveCopy();
+            Min = pMyGraph.GetMinimumCostOfListOfPathes(out Idx);
+            CurrentPathCost = Min * CostTreshFactor;
+
+            pMyGraph.ExcludePathesWithCostMoreThan(CurrentPathCost);
+            pMyGraph.GetMaximumPPFreeOfListOfPathes(out Idx);
+            pMyGraph.IndexOfBestPath = Idx;
+
+            pCurrentPath = pMyGraph.pListOfPathes[pMyGraph.IndexOfBestPath];
+                    COMMON.RecalculatePath(pCurrentPath);
+
+                    RouteID = (JustNodeNumber++).ToString();
+                    LotNodeID = pCurrentNode.NodeID;
+                    NNodes = pCurrentPath.Count.ToString();
+
+                    for (int j = pCurrentPath.Count - 1, z = 1; j >= 0; j--, z++)
+                       {
+                        Node = pCurrentPath[j].pNodeEnd.NodeID;
+                        Number = z.ToString();
+
+                        if (j != 0)
+                            Angle = pCurrentPath[j].GetAngle(pCurrentPath[j - 1]);
+                        else
+                            Angle = 0;
+                        AngleStr = COMMON.MyRound(Angle * 180 / Math.PI, 1).ToString(CultureInfo.InvariantCulture);
+
+                        Length = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumLength, 2).ToString(CultureInfo.InvariantCulture);
+                        AccumCost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumCost, 2).ToString(CultureInfo.InvariantCulture);
+                        AccumPP = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPP, 2).ToString(CultureInfo.InvariantCulture);
+                        AccumPPFree = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPPFree, 2).ToString(CultureInfo.InvariantCulture);
+
+                        LinkID = pCurrentPath[j].ObjectID;
                         pStreamWriter.WriteLine(
                             OriginStrRoute + "," +
                             OriginStrLot + "," +
                             "Closest" + "," +
-                            LotID + "," +
-                            OriginID + "," +
-                            Length + "," +
+                            RouteID + "," +
+                            LotNodeID + "," +
+                            NNodes + "," +
                             Number + "," +
                             Node + "," +
-                            LATLons + "," +
-                            DistanceLot + "," +
-                            Cost + "," +
+                            LinkID + "," +
+                            AngleStr + "," +
+                            Length + "," +
                             AccumCost + "," +
                             AccumPP + "," +
                             AccumPPFree
@@ -714,7 +714,7 @@ public class tNode
         string Cost;
         string AccumPP;
         string AccumPPFree;
-        string LATLons;
+        string LinkID;
         string AngleStr;
         string Turn;
         string StreetE;
@@ -772,7 +772,7 @@ public class tNode
                 Cost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumCost, 2).ToString(CultureInfo.InvariantCulture);
                 AccumPP = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPP, 2).ToString(CultureInfo.InvariantCulture);
                 AccumPPFree = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPPFree, 2).ToString(CultureInfo.InvariantCulture);
-                LATLons = pCurrentPath[j].ObjectID;
+                LinkID = pCurrentPath[j].ObjectID;
                 StreetE = pCurrentPath[j].StreetE;
                 StreetH = pCurrentPath[j].StreetH;
 
@@ -783,7 +783,7 @@ public class tNode
                    NNodes + "," +
                    Number + "," +
                    Node + "," +
-                   LATLons + "," +
+                   LinkID + "," +
                    AngleStr + "," +
                    Turn + "," +
                    StreetE + "," +
@@ -806,7 +806,7 @@ public class tNode
 
         string Node0 = NodeID;
         string Node1 = NodeID;
-        string OptimalStrLOT = "Shortest";
+        string RouteType = "Shortest";
         FindLotsAround(Radius, MaxAmountOfLots);
 
         pMyGraph.pListOfPathes.Clear();
@@ -824,13 +824,13 @@ public class tNode
         string Cost;
         string AccumPP;
         string AccumPPFree;
-        string URLLink;
-        string LotName = "Some_Name";
-        string PaidOrNot = "Underground";
-        string BoundarieURL1 = "1";
-        string BoundarieURL2 = "2";
-        string BoundarieURL3 = "3";
-        string BoundarieURL4 = "4"; 
+        string LotPrice;
+        string LotName;
+        string LotDescription;
+        string strMinLat;
+        string strMaxLat;
+        string strMinLon;
+        string strMaxLon;
         double MinLat;
         double MaxLat;
         double MinLon;
@@ -842,9 +842,9 @@ public class tNode
             Node1 = pCurrentPath[0].pNodeEnd.NodeID.ToString();
             RouteName = (pMyGraph.RouteNumber++).ToString();
             NNodes = pCurrentPath.Count.ToString();
-            URLLink = pCurrentPath[0].pNodeEnd.PriceOfLot.ToString(CultureInfo.InvariantCulture);
+            LotPrice = pCurrentPath[0].pNodeEnd.PriceOfLot.ToString(CultureInfo.InvariantCulture);
             LotName = pCurrentPath[0].pNodeEnd.strName;
-            PaidOrNot = pCurrentPath[0].pNodeEnd.strDescription;
+            LotDescription = pCurrentPath[0].pNodeEnd.strDescription;
             MinLat = pCurrentPath[0].MinLat;
             MaxLat = pCurrentPath[0].MaxLat;
             MinLon = pCurrentPath[0].MinLon;
@@ -859,10 +859,10 @@ public class tNode
                 MinLon = Math.Min(MinLon, pCurrentPath[j].MinLon);
                 MaxLon = Math.Max(MaxLon, pCurrentPath[j].MaxLon);
 
-                BoundarieURL1 = COMMON.MyRound(MinLat, 5).ToString(CultureInfo.InvariantCulture);
-                BoundarieURL2 = COMMON.MyRound(MaxLat, 5).ToString(CultureInfo.InvariantCulture);
-                BoundarieURL3 = COMMON.MyRound(MinLon, 5).ToString(CultureInfo.InvariantCulture);
-                BoundarieURL4 = COMMON.MyRound(MaxLon, 5).ToString(CultureInfo.InvariantCulture);
+                strMinLat = COMMON.MyRound(MinLat, 5).ToString(CultureInfo.InvariantCulture);
+                strMaxLat = COMMON.MyRound(MaxLat, 5).ToString(CultureInfo.InvariantCulture);
+                strMinLon = COMMON.MyRound(MinLon, 5).ToString(CultureInfo.InvariantCulture);
+                strMaxLon = COMMON.MyRound(MaxLon, 5).ToString(CultureInfo.InvariantCulture);
                 Length = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumLength, 2).ToString(CultureInfo.InvariantCulture);
                 Cost = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumCost, 2).ToString(CultureInfo.InvariantCulture);
                 AccumPP = COMMON.MyRound(pCurrentPath[j].pNodeEnd.AccumPP, 2).ToString(CultureInfo.InvariantCulture);
@@ -874,19 +874,19 @@ public class tNode
                         RouteName + "," +
                         Node0 + "," +
                         Node1 + "," +
-                        OptimalStrLOT + "," +
+                        RouteType + "," +
                         NNodes + "," +
                         Length + "," +
                         Cost + "," +
                         AccumPP + "," +
                         AccumPPFree + "," +
                         LotName + "," +
-                        PaidOrNot + "," +
-                        URLLink + "," +
-                        BoundarieURL1 + "," +
-                        BoundarieURL2 + "," +
-                        BoundarieURL3 + "," +
-                        BoundarieURL4
+                        LotDescription + "," +
+                        LotPrice + "," +
+                        strMinLat + "," +
+                        strMaxLat + "," +
+                        strMinLon + "," +
+                        strMaxLon
                         );
                 }
 
