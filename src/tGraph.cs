@@ -328,7 +328,7 @@ public class tGraph
 
     public int Draw( Graphics Gr, Color ColorOfNodes, Color ColorOfEdges )
     {
-        int ICubMin, IcubMax, JcubMin, JcubMax;
+        int IcubMin, IcubMax, JcubMin, JcubMax;
         int DecimationComponent = 1;
 
         tNode pNode;
@@ -339,14 +339,14 @@ public class tGraph
         if( pFormMain == null ) return 0;
  
  
-        GetScreenCubicDimensions( out ICubMin, out IcubMax, out JcubMin, out JcubMax );
-        NumberOfNodes = GetAmountOfNodesInside( ICubMin, IcubMax, JcubMin, JcubMax );
+        GetScreenCubicDimensions( out IcubMin, out IcubMax, out JcubMin, out JcubMax );
+        NumberOfNodes = GetAmountOfNodesInside( IcubMin, IcubMax, JcubMin, JcubMax );
  
         if( NumberOfNodes > 3000 ) 
         {
             DecimationComponent = (int)(NumberOfNodes/1000.0);
         
-            for( i=ICubMin;  i<= IcubMax; i++ ) 
+            for( i=IcubMin;  i<= IcubMax; i++ ) 
                 for( j=JcubMin; j<=JcubMax; j++ )
                 {
                     for( k=0; k<pCubicConstruction.pCubics[i,j].pNodes.Count;  k+=DecimationComponent) 
@@ -361,7 +361,7 @@ public class tGraph
             return CONST.REDUCED_MODE;
         }
 
-        for( i=ICubMin;  i<= IcubMax; i++ ) 
+        for( i=IcubMin;  i<= IcubMax; i++ ) 
             for( j=JcubMin; j<=JcubMax; j++ )
             {
                 for( k=0; k<pCubicConstruction.pCubics[i,j].pEdges.Count; k++ ) 
@@ -375,7 +375,7 @@ public class tGraph
                 }
             }
 
-        for( i=ICubMin;  i<= IcubMax; i++ ) 
+        for( i=IcubMin;  i<= IcubMax; i++ ) 
             for( j=JcubMin;j<=JcubMax; j++ )
             {
                 for( k=0; k<pCubicConstruction.pCubics[i,j].pEdges.Count; k++ ) 
@@ -389,7 +389,7 @@ public class tGraph
                 }
             }
 
-        for( i=ICubMin;  i<= IcubMax; i++ ) 
+        for( i=IcubMin;  i<= IcubMax; i++ ) 
             for( j=JcubMin; j<=JcubMax; j++ )
             {
                 for( k=0; k<pCubicConstruction.pCubics[i,j].pNodes.Count;  k++ ) 
@@ -883,10 +883,10 @@ public class tGraph
         double Lon;
         double Xgeo, Ygeo;
 
-        double MinLat       = CONST.EMPTY;
-        double MaxLat       = CONST.EMPTY;
-        double MinLon       = CONST.EMPTY;
-        double MaxLon       = CONST.EMPTY;
+        double MinX         = CONST.EMPTY;
+        double MaxX         = CONST.EMPTY;
+        double MinY         = CONST.EMPTY;
+        double MaxY         = CONST.EMPTY;
 
         StreamReader pReader;
 
@@ -937,12 +937,12 @@ public class tGraph
 
             pItm.GetItm( Lat, Lon, out Xgeo, out Ygeo );
 
-            if( MinLat == CONST.EMPTY || Xgeo < MinLat ) MinLat = Xgeo; 
-            if( MaxLat == CONST.EMPTY || Xgeo > MaxLat ) MaxLat = Xgeo;
-            if( MinLon == CONST.EMPTY || Ygeo < MinLon ) MinLon = Ygeo;
-            if( MaxLon == CONST.EMPTY || Ygeo > MaxLon ) MaxLon = Ygeo;
+            if( MinX == CONST.EMPTY || Xgeo < MinX ) MinX = Xgeo; 
+            if( MaxX == CONST.EMPTY || Xgeo > MaxX ) MaxX = Xgeo;
+            if( MinY == CONST.EMPTY || Ygeo < MinY ) MinY = Ygeo;
+            if( MaxY == CONST.EMPTY || Ygeo > MaxY ) MaxY = Ygeo;
         }
-        pCubicConstruction.Set( MinLat, MaxLat, MinLon, MaxLon );
+        pCubicConstruction.Set( MinX, MaxX, MinY, MaxY );
 
         pReader.Dispose();
         pReader = new StreamReader( FileName );
@@ -1291,12 +1291,12 @@ public class tGraph
 
     void InitialPositionAllNodesOnScreen()
     {
-        double MinLat   = 0.0;
-        double MaxLat   = 0.0;
-        double MinLon   = 0.0;
-        double MaxLon   = 0.0;
+        double MinX     = 0.0;
+        double MaxX     = 0.0;
+        double MinY     = 0.0;
+        double MaxY     = 0.0;
 
-        double dScaleLat, dScaleLon;
+        double dScaleX, dScaleY;
 
         if( pNodes.Count == 0 ) return;
 
@@ -1306,22 +1306,22 @@ public class tGraph
 
             if( i == 0 )
             {
-                MinLat = MaxLat = pNodes[0].Xgeo;
-                MinLon = MaxLon = pNodes[0].Ygeo;
+                MinX = MaxX = pNodes[0].Xgeo;
+                MinY = MaxY = pNodes[0].Ygeo;
             }
 
-            MinLat = Math.Min( MinLat, pNodes[i].Xgeo );
-            MaxLat = Math.Max( MaxLat, pNodes[i].Xgeo );
-            MinLon = Math.Min( MinLon, pNodes[i].Ygeo );
-            MaxLon = Math.Max( MaxLon, pNodes[i].Ygeo );
+            MinX = Math.Min( MinX, pNodes[i].Xgeo );
+            MaxX = Math.Max( MaxX, pNodes[i].Xgeo );
+            MinY = Math.Min( MinY, pNodes[i].Ygeo );
+            MaxY = Math.Max( MaxY, pNodes[i].Ygeo );
         }
 
-        pFormMain.pScreenOrigin.SetOrigin( 0.5*(MaxLat + MinLat), 0.5*(MaxLon + MinLon), 0.0 );
+        pFormMain.pScreenOrigin.SetOrigin( 0.5*(MaxX + MinX), 0.5*(MaxY + MinY), 0.0 );
 
-        dScaleLat = 1.1*(MaxLat - MinLat)/pFormMain.GetPictureBox1().Width;
-        dScaleLon = 1.1*(MaxLon - MinLon)/pFormMain.GetPictureBox1().Height;
+        dScaleX = 1.1*(MaxX - MinX)/pFormMain.GetPictureBox1().Width;
+        dScaleY = 1.1*(MaxY - MinY)/pFormMain.GetPictureBox1().Height;
 
-        pFormMain.ScaleView = Math.Max( dScaleLat, dScaleLon );
+        pFormMain.ScaleView = Math.Max( dScaleX, dScaleY );
     }
 
     public void GetListsOfCloseNodesAndEdges( List<tNode> pListOfNodes, List<tEdge> pListOfEdges, double Xp, double Yp, double Radius )
@@ -1435,8 +1435,8 @@ public class tGraph
 
     public double GetMinimumCostOfListOfPathes( out int iPathMin )
     {
-        double DistMin          = CONST.EMPTY;
-        double DistCurrent;
+        double CostMin          = CONST.EMPTY;
+        double CostCurrent;
         List <tEdge> pPathCurrent;
 
         iPathMin = -1;
@@ -1447,27 +1447,27 @@ public class tGraph
         {
             pPathCurrent = pListOfPathes[i];
 
-            DistCurrent  = 0.0;
+            CostCurrent  = 0.0;
             for( int j=0; j<pPathCurrent.Count; j++ )
-                DistCurrent += pPathCurrent[j].Cost;  
+                CostCurrent += pPathCurrent[j].Cost;  
 
-            if( DistMin != CONST.EMPTY && DistCurrent >= DistMin ) continue;
+            if( CostMin != CONST.EMPTY && CostCurrent >= CostMin ) continue;
 
             iPathMin    = i;
-            DistMin     = DistCurrent;
+            CostMin     = CostCurrent;
         }
 
-        return DistMin;
+        return CostMin;
     }
 
 
-    public double GetMaximumPPFreeOfListOfPathes( out int iPathMin )
+    public double GetMaximumPPFreeOfListOfPathes( out int iPathMax )
     {
-        double DistMin          = CONST.EMPTY;
-        double DistCurrent;
+        double PPFreeMax          = CONST.EMPTY;
+        double PPFreeCurrent;
         List <tEdge> pPathCurrent;
 
-        iPathMin = -1;
+        iPathMax = -1;
 
         if( pListOfPathes.Count == 0 ) return CONST.EMPTY;
 
@@ -1475,33 +1475,33 @@ public class tGraph
         {
             pPathCurrent = pListOfPathes[i];
 
-            DistCurrent  = 0.0;
+            PPFreeCurrent  = 0.0;
             for( int j=0; j<pPathCurrent.Count; j++ )
-                DistCurrent += pPathCurrent[j].PPFree;  
+                PPFreeCurrent += pPathCurrent[j].PPFree;  
 
-            if( DistMin != CONST.EMPTY && DistCurrent <= DistMin ) continue;
+            if( PPFreeMax != CONST.EMPTY && PPFreeCurrent <= PPFreeMax ) continue;
 
-            iPathMin    = i;
-            DistMin     = DistCurrent;
+            iPathMax    = i;
+            PPFreeMax   = PPFreeCurrent;
         }
 
-        return DistMin;
+        return PPFreeMax;
     }
 
     public void ExcludePathesWithLengthMoreThan( double LengthTresh )
     {
-        double DistMin          = CONST.EMPTY;
+        double LengthOfPath          = CONST.EMPTY;
         List <tEdge> pPathCurrent;
 
         for( int i=0; i<pListOfPathes.Count; i++ )
         {
             pPathCurrent = pListOfPathes[i];
 
-            DistMin  = 0.0;
+            LengthOfPath  = 0.0;
             for( int j=0; j<pPathCurrent.Count; j++ )
-                DistMin += pPathCurrent[j].Length;  
+                LengthOfPath += pPathCurrent[j].Length;  
 
-            if( DistMin <= LengthTresh ) continue;
+            if( LengthOfPath <= LengthTresh ) continue;
 
             pListOfPathes.Remove(pPathCurrent);
             i = -1;
@@ -1510,18 +1510,18 @@ public class tGraph
 
     public void ExcludePathesWithCostMoreThan( double CostTresh )
     {
-        double DistMin          = CONST.EMPTY;
+        double CostOfPath          = CONST.EMPTY;
         List <tEdge> pPathCurrent;
 
         for( int i=0; i<pListOfPathes.Count; i++ )
         {
             pPathCurrent = pListOfPathes[i];
 
-            DistMin  = 0.0;
+            CostOfPath  = 0.0;
             for( int j=0; j<pPathCurrent.Count; j++ )
-                DistMin += pPathCurrent[j].Cost;  
+                CostOfPath += pPathCurrent[j].Cost;  
 
-            if( DistMin <= CostTresh ) continue;
+            if( CostOfPath <= CostTresh ) continue;
 
             pListOfPathes.Remove(pPathCurrent);
             i = -1;
