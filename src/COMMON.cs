@@ -120,14 +120,14 @@ public class COMMON
         double d, max;
         int c, c1, c2;
 
-        double[,] Cops = new double[N, N];
-        double[] pCdlina0 = new double[N];
+        double[,] ppMatrix = new double[N, N];
+        double[] pColumn = new double[N];
 
         // copi
         for (c = 0; c < N; c++)
         {
-            pCdlina0[c] = pBB[c];
-            for (c1 = 0; c1 < N; c1++) Cops[c, c1] = ppAA[c, c1];
+            pColumn[c] = pBB[c];
+            for (c1 = 0; c1 < N; c1++) ppMatrix[c, c1] = ppAA[c, c1];
         }
 
         int[] pTranspositionVector = new int[N];
@@ -137,15 +137,15 @@ public class COMMON
 
         for (c = 0; c < N; c++)
         {
-            max = Cops[c, c];
+            max = ppMatrix[c, c];
             int kmax = c;
             int lmax = c;
             for (int k = c; k < N; k++)
                 for (int l = c; l < N; l++)
                 {
-                    if (Math.Abs(Cops[k, l]) > max)
+                    if (Math.Abs(ppMatrix[k, l]) > max)
                     {
-                        max = Math.Abs(Cops[k, l]);
+                        max = Math.Abs(ppMatrix[k, l]);
                         kmax = k;
                         lmax = l;
                     }
@@ -155,22 +155,22 @@ public class COMMON
             {
                 for (int k = 0; k < N; k++)
                 {
-                    d = Cops[c, k];
-                    Cops[c, k] = Cops[kmax, k];
-                    Cops[kmax, k] = d;
+                    d = ppMatrix[c, k];
+                    ppMatrix[c, k] = ppMatrix[kmax, k];
+                    ppMatrix[kmax, k] = d;
                 }
-                d = pCdlina0[c];
-                pCdlina0[c] = pCdlina0[kmax];
-                pCdlina0[kmax] = d;
+                d = pColumn[c];
+                pColumn[c] = pColumn[kmax];
+                pColumn[kmax] = d;
             }
 
             if (lmax != c)
             {
                 for (int k = 0; k < N; k++)
                 {
-                    d = Cops[k, c];
-                    Cops[k, c] = Cops[k, lmax];
-                    Cops[k, lmax] = d;
+                    d = ppMatrix[k, c];
+                    ppMatrix[k, c] = ppMatrix[k, lmax];
+                    ppMatrix[k, lmax] = d;
                 }
 
                 int AboutTransposition = pTranspositionVector[c];
@@ -178,7 +178,7 @@ public class COMMON
                 pTranspositionVector[lmax] = AboutTransposition;
             }
 
-            if (Math.Abs(Cops[c, c]) < 1e-70)
+            if (Math.Abs(ppMatrix[c, c]) < 1e-70)
             {
                 return false;
             }
@@ -187,15 +187,15 @@ public class COMMON
             {
                 for (c2 = c + 1; c2 < N; c2++)
                 {
-                    if (Cops[c2, c] == 0) continue;
-                    double ratio = Cops[c2, c] / Cops[c, c];
+                    if (ppMatrix[c2, c] == 0) continue;
+                    double ratio = ppMatrix[c2, c] / ppMatrix[c, c];
                     for (int i = c + 1; i < N; i++)
                     {
-                        Cops[c2, i] -= ratio * Cops[c, i];
+                        ppMatrix[c2, i] -= ratio * ppMatrix[c, i];
                     }
 
-                    Cops[c2, c] = 0.0;
-                    pCdlina0[c2] -= ratio * pCdlina0[c];
+                    ppMatrix[c2, c] = 0.0;
+                    pColumn[c2] -= ratio * pColumn[c];
                 }
             }
             catch { return false; }
@@ -208,16 +208,16 @@ public class COMMON
                 d = 0;
                 for (c1 = c + 1; c1 <= N - 1; c1++)
                 {
-                    d += Cops[c, c1] * pCdlina0[c1];
+                    d += ppMatrix[c, c1] * pColumn[c1];
                 }
 
-                pCdlina0[c] = (pCdlina0[c] - d) / Cops[c, c];
+                pColumn[c] = (pColumn[c] - d) / ppMatrix[c, c];
             }
         }
         catch { return false; }
 
         // perestanovka
-        for (c = 0; c <= N - 1; c++) pDD[pTranspositionVector[c]] = pCdlina0[c];
+        for (c = 0; c <= N - 1; c++) pDD[pTranspositionVector[c]] = pColumn[c];
 
         return true;
     }
@@ -287,7 +287,7 @@ public class COMMON
     // approx-ие по МНК линейной ф-и y=Ax+B
     static public Boolean bApproxLineral(double[] pXX, double[] pYY, int Amount, ref double A, ref double B, ref double Sigma0)
     {
-        double Sxx = 0, Sx = 0, Sxy = 0, Sy = 0, N = 0, Syy = 0, Sn = 0;
+        double Sxx = 0, Sx = 0, Sxy = 0, Sy = 0, Syy = 0, Sn = 0;
         double det, dA, dB;
         double SigmaT2;
         int i;
@@ -299,23 +299,22 @@ public class COMMON
             Sxx += pXX[i] * pXX[i];
             Sx += pXX[i];
             Sxy += pYY[i] * pXX[i];
-            Sy += pXX[i];
-            N += pYY[i];
+            Sy += pYY[i];
             Syy += pYY[i] * pYY[i];
         }
 
         Sn = Amount;
 
-        det = Sxx * Sn - Sy * Sx;
-        dA = Sxy * Sn - N * Sx;
-        dB = Sxx * N - Sy * Sxy;
+        det = Sxx * Sn - Sx * Sx;
+        dA = Sxy * Sn - Sy * Sx;
+        dB = Sxx * Sy - Sx * Sxy;
 
         if (Math.Abs(det) < 1e-5) return false;
 
         A = dA / det;
         B = dB / det;
 
-        if ((SigmaT2 = (A * A * Sxx + Sn * B * B + Syy + 2 * A * B * Sx - 2 * A * Sxy - 2 * B * N) / (Amount - 1)) > 0.0) Sigma0 = Math.Sqrt(SigmaT2);
+        if ((SigmaT2 = (A * A * Sxx + Sn * B * B + Syy + 2 * A * B * Sx - 2 * A * Sxy - 2 * B * Sy) / (Amount - 1)) > 0.0) Sigma0 = Math.Sqrt(SigmaT2);
         else
         {
             Sigma0 = 0;
@@ -381,11 +380,11 @@ public class COMMON
         bRes = pAnswer[1];
         cRes = pAnswer[2];
 
-        double AbsolutTan;
+        double SquaredResidual;
         for (int k = 0; k < Amount; k++)
         {
-            AbsolutTan = Math.Pow((aRes * Math.Pow(pX[k], 2) + bRes * pX[k] + cRes) - pY[k], 2);
-            Divergency += AbsolutTan;
+            SquaredResidual = Math.Pow((aRes * Math.Pow(pX[k], 2) + bRes * pX[k] + cRes) - pY[k], 2);
+            Divergency += SquaredResidual;
         }
 
         Sigma0 = Math.Sqrt(Divergency / Amount);
@@ -394,15 +393,15 @@ public class COMMON
 
         for (int k = 0; k < 3; k++)
         {
-            double PowerOdVectorA = Math.Sqrt(FactorSum0 * Divergency / pOwnFactors[k]);
+            double PowerOfVectorA = Math.Sqrt(FactorSum0 * Divergency / pOwnFactors[k]);
         
-            pA[2 * k] = aRes + PowerOdVectorA * pOwnVectors[k, 0];
-            pB[2 * k] = bRes + PowerOdVectorA * pOwnVectors[k, 1];
-            pC[2 * k] = cRes + PowerOdVectorA * pOwnVectors[k, 2];
+            pA[2 * k] = aRes + PowerOfVectorA * pOwnVectors[k, 0];
+            pB[2 * k] = bRes + PowerOfVectorA * pOwnVectors[k, 1];
+            pC[2 * k] = cRes + PowerOfVectorA * pOwnVectors[k, 2];
 
-            pA[2 * k + 1] = aRes - PowerOdVectorA * pOwnVectors[k, 0];
-            pB[2 * k + 1] = bRes - PowerOdVectorA * pOwnVectors[k, 1];
-            pC[2 * k + 1] = cRes - PowerOdVectorA * pOwnVectors[k, 2];
+            pA[2 * k + 1] = aRes - PowerOfVectorA * pOwnVectors[k, 0];
+            pB[2 * k + 1] = bRes - PowerOfVectorA * pOwnVectors[k, 1];
+            pC[2 * k + 1] = cRes - PowerOfVectorA * pOwnVectors[k, 2];
         }
         return true;
     }
@@ -562,13 +561,13 @@ public class COMMON
     // отношение между лучей и плоскостью - пересечение
     static public tPoint GetBeamToPlaneIntersection(tTripleAnglePoint pNormal, tTripleAnglePoint pBeam)
     {
-        double t, buts;
+        double t, Denominator;
         tPoint Intersection = new tPoint();
 
-        buts = (pNormal.Get_zX() * pBeam.Get_zX() + pNormal.Get_zY() * pBeam.Get_zY() + pNormal.Get_zZ() * pBeam.Get_zZ());
-        if (Math.Abs(buts) < 1e-15) return null;
+        Denominator = (pNormal.Get_zX() * pBeam.Get_zX() + pNormal.Get_zY() * pBeam.Get_zY() + pNormal.Get_zZ() * pBeam.Get_zZ());
+        if (Math.Abs(Denominator) < 1e-15) return null;
 
-        t = (pNormal.Get_zX() * (pNormal.GetXor() - pBeam.GetXor()) + pNormal.Get_zY() * (pNormal.GetYor() - pBeam.GetYor()) + pNormal.Get_zZ() * (pNormal.GetZor() - pBeam.GetZor())) / buts;
+        t = (pNormal.Get_zX() * (pNormal.GetXor() - pBeam.GetXor()) + pNormal.Get_zY() * (pNormal.GetYor() - pBeam.GetYor()) + pNormal.Get_zZ() * (pNormal.GetZor() - pBeam.GetZor())) / Denominator;
 
         Intersection.N = (float)(pBeam.GetXor() + t * pBeam.Get_zX());
         Intersection.E = (float)(pBeam.GetYor() + t * pBeam.Get_zY());
@@ -616,15 +615,15 @@ public class COMMON
     {
         Alpha1 = 0;
         Alpha2 = 0;
-        double Help, D;
+        double Phase, D;
 
-        Help = Math.Atan2(A, B);
+        Phase = Math.Atan2(A, B);
 
         D = -C / Math.Sqrt(Math.Pow(A, 2) + Math.Pow(B, 2));
         if (Math.Abs(D) > 1) return false;
 
-        Alpha1 = Math.Acos(D) + Help;
-        Alpha2 = -Math.Acos(D) + Help;
+        Alpha1 = Math.Acos(D) + Phase;
+        Alpha2 = -Math.Acos(D) + Phase;
 
         if (Alpha1 > Math.PI) Alpha1 -= 2 * Math.PI;
         else if (Alpha1 < -Math.PI) Alpha1 += 2 * Math.PI;
