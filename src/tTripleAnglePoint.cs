@@ -237,15 +237,15 @@ public class tTripleAnglePoint
 	/// <summary>
 	/// Stores the given z axis as is, then builds y and x around it. The loop scores each world
 	/// unit axis with the six-argument COMMON.VectorMultiplication and keeps the one with the
-	/// largest score. The first candidate is always taken because Accumulator starts equal to
-	/// CONST.EMPTY. Accumulator then doubles as the X component of the kept axis.
+	/// largest score. The first candidate is always taken because xXnewMax starts equal to
+	/// CONST.EMPTY; it then holds the X component of the kept axis.
 	/// </summary>
 	public void SetBy_ozOnly(int _TypeOfXYZ, int _TypeOfxyz,
                     double _Xor, double _Yor, double _Zor,
                     double _zX, double _zY, double _zZ)
     {
 		double xXnew,xYnew,xZnew;
-		double Accumulator = CONST.EMPTY;
+		double xXnewMax = CONST.EMPTY;
 		double xYnewMax = 0,xZnewMax = 0; double MaxValue = 0; double d;
         Xor = _Xor; Yor = _Yor; Zor = _Zor;
 
@@ -255,18 +255,18 @@ public class tTripleAnglePoint
 
 
 		//íóæíî, ÷òîáû îðò õ áûë ïðîòèâ Z
-		for(int xxx = 0; xxx < 3; xxx++)
+		for(int i = 0; i < 3; i++)
 			{
-				if(xxx == 0) {xXnew = 1.0; xYnew = 0.0; xZnew = 0.0;}
+				if(i == 0) {xXnew = 1.0; xYnew = 0.0; xZnew = 0.0;}
 				else
-				if(xxx == 1) {xXnew = 0.0; xYnew = 1.0; xZnew = 0.0;}
+				if(i == 1) {xXnew = 0.0; xYnew = 1.0; xZnew = 0.0;}
 				else 
 							 {xXnew = 0.0; xYnew = 0.0; xZnew = 1.0;}
 
 				d = COMMON.VectorMultiplication(_zX, _zY, _zZ, xXnew, xYnew, xZnew);
-				if(Accumulator == CONST.EMPTY || d > MaxValue)
+				if(xXnewMax == CONST.EMPTY || d > MaxValue)
 				{
-					Accumulator = xXnew;
+					xXnewMax = xXnew;
 					xYnewMax = xYnew;
 					xZnewMax = xZnew;
 					MaxValue = d; 
@@ -275,7 +275,7 @@ public class tTripleAnglePoint
 			}
 		// y is z crossed with the chosen world axis, normalised; x then follows as y crossed with
 		// z, so all three come out mutually perpendicular.
-		COMMON.VectorMultiplication(_zX, _zY, _zZ, Accumulator, xYnewMax, xZnewMax, out yX, out yY, out yZ);
+		COMMON.VectorMultiplication(_zX, _zY, _zZ, xXnewMax, xYnewMax, xZnewMax, out yX, out yY, out yZ);
 
         COMMON.bNormilize(ref yX, ref yY, ref yZ);
         COMMON.VectorMultiplication(yX, yY, yZ, zX, zY, zZ, out xX, out xY, out xZ);
@@ -822,13 +822,12 @@ public class tTripleAnglePoint
 
     /// <summary>
     /// Mirrors AssignNew_x for a new z: it keeps the old y or x axis, whichever is less parallel,
-    /// as the reference. The temporaries named z*result end up as the x axis and x*New as the y
-    /// axis.
+    /// as the reference.
     /// </summary>
     public void AssignNew_z(double zXnew, double zYnew, double zZnew)
     {
+        double yXnew, yYnew, yZnew;
         double xXnew, xYnew, xZnew;
-        double zXresult, zYresult, zZresult;
 
         if (!COMMON.bNormilize(ref zXnew, ref zYnew, ref zZnew))
             return;
@@ -838,19 +837,19 @@ public class tTripleAnglePoint
         Math.Abs(
         COMMON.ScalarMultiplication(zXnew, zYnew, zZnew, xX, xY, xZ)))
         {
-            COMMON.VectorMultiplication(yX, yY, yZ, zXnew, zYnew, zZnew, out zXresult, out zYresult, out zZresult);
-            COMMON.bNormilize(ref zXresult, ref zYresult, ref zZresult);
-            COMMON.VectorMultiplication(zXnew, zYnew, zZnew, zXresult, zYresult, zZresult, out xXnew, out xYnew, out xZnew);
+            COMMON.VectorMultiplication(yX, yY, yZ, zXnew, zYnew, zZnew, out xXnew, out xYnew, out xZnew);
+            COMMON.bNormilize(ref xXnew, ref xYnew, ref xZnew);
+            COMMON.VectorMultiplication(zXnew, zYnew, zZnew, xXnew, xYnew, xZnew, out yXnew, out yYnew, out yZnew);
         }
         else
         {
-            COMMON.VectorMultiplication(zXnew, zYnew, zZnew, xX, xY, xZ, out xXnew, out xYnew, out xZnew);
-            COMMON.bNormilize(ref xXnew, ref xYnew, ref xZnew);
-            COMMON.VectorMultiplication(xXnew, xYnew, xZnew, zXnew, zYnew, zZnew, out zXresult, out zYresult, out zZresult);
+            COMMON.VectorMultiplication(zXnew, zYnew, zZnew, xX, xY, xZ, out yXnew, out yYnew, out yZnew);
+            COMMON.bNormilize(ref yXnew, ref yYnew, ref yZnew);
+            COMMON.VectorMultiplication(yXnew, yYnew, yZnew, zXnew, zYnew, zZnew, out xXnew, out xYnew, out xZnew);
         }
 
-        xX = zXresult; xY = zYresult; xZ = zZresult;
-        yX = xXnew; yY = xYnew; yZ = xZnew;
+        xX = xXnew; xY = xYnew; xZ = xZnew;
+        yX = yXnew; yY = yYnew; yZ = yZnew;
         zX = zXnew; zY = zYnew; zZ = zZnew;
     }
 
@@ -896,12 +895,12 @@ public class tTripleAnglePoint
 	public tPoint ProjectTo_oz(tPoint PointGeodetic)
 	{
 		tPoint PointLocal = new tPoint();
-		tPoint PointAGP = new tPoint();
+		tPoint PointOnAxis = new tPoint();
 		From_XYZToxyz(PointGeodetic, PointLocal);
-		tPoint _Pint = new tPoint(0.0, 0.0, PointLocal.A);
-		From_xyzToXYZ(_Pint, PointAGP);
+		tPoint PointOnAxisLocal = new tPoint(0.0, 0.0, PointLocal.A);
+		From_xyzToXYZ(PointOnAxisLocal, PointOnAxis);
 
-		return PointAGP;
+		return PointOnAxis;
 	}
 
 	/// <summary>
