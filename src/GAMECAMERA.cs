@@ -190,28 +190,28 @@ public class tCameraPosition
         double xIm = 0.0, yIm = 0.0, Range = 0.0;
         double dirX = tapOrigin.Get_zX();
         double dirY = tapOrigin.Get_zY();
-        tPoint This = tapOrigin.GetOriginPoint();
+        tPoint pCameraOrigin = tapOrigin.GetOriginPoint();
         // The horizon row is the image row of a point 100000 units along the horizontal part of
         // the camera z axis, at camera height. That direction is not normalised, so the distance
         // scales with it. With no horizontal part, the point is the camera origin itself at depth
         // 0, and the result is −10000, as for any point behind.
-        if (bPointPositionInImage(new tPoint(This.N + 100000.0 * dirX, This.E + 100000.0 * dirY, This.A), ref xIm, ref yIm, ref Range)) return (int)yIm; else return -10000;
+        if (bPointPositionInImage(new tPoint(pCameraOrigin.N + 100000.0 * dirX, pCameraOrigin.E + 100000.0 * dirY, pCameraOrigin.A), ref xIm, ref yIm, ref Range)) return (int)yIm; else return -10000;
     }
     //----------------------------------------------------------------------
     public bool bPointPositionInImage(tPoint Point, ref double xIm, ref double yIm, ref double Range)
     {
         tPoint pPointLocal = new tPoint();
-        double UGMFrame = pCamera.GetF();
+        double F = pCamera.GetF();
         double Xc = pCamera.GetXc();
         double Yc = pCamera.GetYc();
         tapOrigin.From_XYZToxyz(Point, pPointLocal);
         Range = pPointLocal.A;
         // Range gets the depth even on rejection, while xIm and yIm keep their previous values.
         if (pPointLocal.A < 0.01) return false;
-        xIm = UGMFrame * (pPointLocal.N) / pPointLocal.A;
+        xIm = F * (pPointLocal.N) / pPointLocal.A;
         // With tCamera's defaults of F 2685, Xc 1504, Yc 1000 and no shift, local N 1, E 0.5, A 10
         // maps to 268.5 + 1504 = 1772.5 and 134.25 + 1000 = 1134.25.
-        yIm = UGMFrame * (pPointLocal.E) / pPointLocal.A + ShiftVertical;
+        yIm = F * (pPointLocal.E) / pPointLocal.A + ShiftVertical;
         xIm = xIm + Xc;
         yIm = yIm + Yc;
         return true;

@@ -100,8 +100,8 @@ class tDriver
 
         using (SolidBrush redBrush = new SolidBrush(Color.Red))
             gr.FillPolygon(redBrush, TriangelPoints);
-        using (Pen blackPen = new Pen(Color.Blue))
-            gr.DrawPolygon(blackPen, TriangelPoints);
+        using (Pen bluePen = new Pen(Color.Blue))
+            gr.DrawPolygon(bluePen, TriangelPoints);
     }
     /////////////////////////////////////////////////////////////////////////////
     public void DrawVectorOfVelocity()
@@ -131,9 +131,9 @@ class tDriver
     /////////////////////////////////////////////////////////////////////////////
     public bool bGetCollisionSector(tPedestrian pPedestrian, out bool bCollisionPrediction, tSectorAngle pSectorCollisionInGeodetic, out double TimeOfCollision, out bool bCollisionEventHappened)
     {
-        double pl0 = pPedestrian.x;
-        double pl1 = pPedestrian.y;
-        double pAlfa;
+        double PedestrianX = pPedestrian.x;
+        double PedestrianY = pPedestrian.y;
+        double Along;
         double Pedestrianv = pPedestrian.Velocity;
         TimeOfCollision = 0;
         bCollisionEventHappened = false;
@@ -144,12 +144,12 @@ class tDriver
         NY = LX;
         NX = -LY;
 
-        pAlfa = (Xgeo - pl0) * LX + (Ygeo - pl1) * LY;
+        Along = (Xgeo - PedestrianX) * LX + (Ygeo - PedestrianY) * LY;
 
-        Xc = pl0 + LX * pAlfa;
-        Yc = pl1 + LY * pAlfa;
+        Xc = PedestrianX + LX * Along;
+        Yc = PedestrianY + LY * Along;
 
-        l0 = -pAlfa;
+        l0 = -Along;
 
         N0 = (Xgeo - Xc) * NX + (Ygeo - Yc) * NY;
 
@@ -226,9 +226,9 @@ class tDriver
     /////////////////////////////////////////////////////////////////////////////
     private double GetAngleInGeodetic(double AngleInLocal)
     {
-        double ALL = Math.Atan2(LY, LX);
+        double AngleOfPedestrianPath = Math.Atan2(LY, LX);
 
-        double Al = AngleInLocal + ALL;
+        double Al = AngleInLocal + AngleOfPedestrianPath;
 
         if (Al > Math.PI) Al -= 2 * Math.PI;
         if (Al < -Math.PI) Al += 2 * Math.PI;
