@@ -60,15 +60,15 @@ public class tCar
                     return false;
                 SetNewEdgeCurrent(pEdgeNext,false);
                 tNode pNode = pEdgeCurrent.pNodeBeg;
-                int bIsChosen;
+                int IsChosen;
                 for (int i = 0; i < pNode.pOutEdges.Count; i++)
                 {
                     if (pNode.pOutEdges[i] == pEdgeCurrent)
-                        bIsChosen = 1;
+                        IsChosen = 1;
                     else
-                        bIsChosen = 0;
+                        IsChosen = 0;
                     pFormMain.pStreamWriterOutJunction.WriteLine(pFormMain.prTimeGame.ToString() + "," + pNode.NodeID + "," +
-                        pNode.pOutEdges[i].GetSimbolicName() + "," + bIsChosen.ToString());
+                        pNode.pOutEdges[i].GetSimbolicName() + "," + IsChosen.ToString());
                 }
             }
         }
